@@ -71,13 +71,14 @@ public class EventSystemController : MonoBehaviour
         return _Instance;
     }
 
-    IEnumerator start()
+    IEnumerator Start()
     {
         yield return StartCoroutine(registerOrLogin());
         if( isLoggedIn )
         {
             loadEventSaves();
             yield return StartCoroutine(fetchEvents());
+            loadEventBanner();
         }
     }
 

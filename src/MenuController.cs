@@ -259,6 +259,7 @@ public class MenuController : MonoBehaviour {
 			return UIViewType.Pause;
 		case GameController.gameState.playing:
 			return UIViewType.InGame;
+		case GameController.gameState.title:
 		case GameController.gameState.startMenu:
 			return UIViewType.Title;
 		case GameController.gameState.stats:

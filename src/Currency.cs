@@ -1,0 +1,7 @@
+public class Currency {
+	// Same order as CurrencyType.
+	public enum type {
+		coin,
+		gem
+	}
+}

@@ -1,0 +1,6 @@
+public enum CurrencyType {
+	Coin,
+	Gem,
+	IAP,
+	Friends
+}

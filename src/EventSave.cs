@@ -1,0 +1,5 @@
+public class EventSave
+{
+    public int event_id;
+    public int shownCount;
+}

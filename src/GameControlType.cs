@@ -1,0 +1,4 @@
+public enum GameControlType {
+	Button,
+	TouchSwipe
+}

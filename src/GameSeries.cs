@@ -1,0 +1,4 @@
+public enum GameSeries {
+	PRINCESS,
+	GalroNia_Run
+}

@@ -1,0 +1,6 @@
+public enum InputBtnType {
+	Up,
+	Down,
+	Left,
+	Right
+}

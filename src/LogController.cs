@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LogController {
+	public static void Log(string message){
+		Debug.Log(message);
+	}
+}

@@ -1,0 +1,6 @@
+public enum MissionReward {
+	None,
+	Multiplier,
+	Coins,
+	Gems
+}

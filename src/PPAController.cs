@@ -1,0 +1,29 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Pay-per-action goals: when a game ends with the total games played at one of the goals, the
+/// goal's number is reported through OnPPACompleted.
+/// </summary>
+public class PPAController : MonoBehaviour {
+	public static Action<string> OnPPACompleted;
+
+	public int[] gamesPlayedGoals = {1, 5, 10, 25};
+
+	void Awake(){
+		GameController.OnGameStateChanged += onGameStateChanged;
+	}
+
+	void OnDestroy(){
+		GameController.OnGameStateChanged -= onGameStateChanged;
+	}
+
+	void onGameStateChanged(GameController.gameState oldState, GameController.gameState newState){
+		if (newState != GameController.gameState.gameOver) return;
+		foreach (int goal in gamesPlayedGoals){
+			if (PlayerData.totalGames == goal && OnPPACompleted != null){
+				OnPPACompleted(goal.ToString());
+			}
+		}
+	}
+}

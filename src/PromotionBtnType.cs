@@ -1,0 +1,7 @@
+public enum PromotionBtnType {
+	Character,
+	CharacterUpgrade,
+	Store,
+	IAP,
+	Consumable
+}

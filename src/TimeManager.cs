@@ -1,0 +1,7 @@
+using System;
+
+public class TimeManager {
+	public static DateTime GetCurrentDateTime(){
+		return DateTime.Now;
+	}
+}
