@@ -30,7 +30,8 @@ namespace HTTP
 			method = "POST";
 			this.uri = uri;
 			bytes = form.data;
-			headers["Content-Type"] = "application/x-www-form-urlencoded";
+			foreach (var h in form.headers)
+				headers[h.Key] = h.Value;
 		}
 
 		public void SetHeader(string name, string value)

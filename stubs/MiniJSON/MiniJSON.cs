@@ -1,5 +1,6 @@
 // Stand-in for MiniJSON (MiniJSON.jsonDecode): parsing is handed on to System.Text.Json and the
 // result given as Hashtable, ArrayList, long, double, bool, string or null; null for bad JSON.
+// jsonEncode and MiniJsonExtensions.toJson write Hashtables, lists and plain values back out.
 using System.Collections;
 using System.Text.Json;
 
@@ -18,6 +19,11 @@ public class MiniJSON
 		{
 			return null;
 		}
+	}
+
+	public static string jsonEncode(object value)
+	{
+		return JsonSerializer.Serialize(value);
 	}
 
 	static object Convert(JsonElement e)
@@ -48,5 +54,13 @@ public class MiniJSON
 			default:
 				return null;
 		}
+	}
+}
+
+public static class MiniJsonExtensions
+{
+	public static string toJson(this Hashtable table)
+	{
+		return MiniJSON.jsonEncode(table);
 	}
 }

@@ -97,8 +97,8 @@ public class UIGrid : MonoBehaviour
 			if (hideInactive && !t.gameObject.active) continue;
 			float z = t.localPosition.z;
 			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
+				? new Vector3(cellWidth * x, -y * cellHeight, z)
+				: new Vector3(cellWidth * y, -x * cellHeight, z);
 			if (++x == maxPerLine)
 			{
 				x = 0;

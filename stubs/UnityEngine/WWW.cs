@@ -1,0 +1,77 @@
+// Stand-in for the Unity engine (UnityEngine): WWW and WWWForm, real HTTP through HttpClient.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		readonly Task task;
+		byte[] _bytes = new byte[0];
+		string _error;
+		Texture2D _texture;
+		public readonly string url;
+		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
+
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			task = Task.Run(() => Fetch(postData, headers));
+		}
+
+		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+		{
+			try
+			{
+				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				if (postData != null) request.Content = new ByteArrayContent(postData);
+				if (headers != null)
+					foreach (var h in headers)
+						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+				HttpResponseMessage response = await client.SendAsync(request);
+				_bytes = await response.Content.ReadAsByteArrayAsync();
+				foreach (var h in response.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+				foreach (var h in response.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+				if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
+			}
+			catch (Exception e) { _error = e.InnerException != null ? e.InnerException.Message : e.Message; }
+		}
+
+		public bool isDone { get { return task.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return isDone ? _error : null; } }
+		public byte[] bytes { get { return isDone ? _bytes : new byte[0]; } }
+		public string text { get { return isDone ? Encoding.UTF8.GetString(_bytes) : ""; } }
+		public Texture2D texture
+		{
+			get
+			{
+				if (_texture == null) { _texture = new Texture2D(2, 2); _texture.LoadImage(bytes); }
+				return _texture;
+			}
+		}
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+		public void Dispose() { }
+	}
+
+	public class WWWForm
+	{
+		readonly StringBuilder body = new StringBuilder();
+		public Dictionary<string, string> headers = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
+		public void AddField(string fieldName, string value)
+		{
+			if (body.Length > 0) body.Append('&');
+			body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
+		}
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+		public byte[] data { get { return Encoding.UTF8.GetBytes(body.ToString()); } }
+	}
+}
