@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 
 /// <summary>
 /// Runs the game: the state machine behind the views, the run from OnPrepareRun to game over, the
@@ -174,10 +175,12 @@ public class GameController : MonoBehaviour {
 		if (_instance == this) _instance = null;
 	}
 
-	void Start() {
+	// The title comes one frame after init, once every view and menu has started.
+	IEnumerator Start() {
 		if (OnGameInit != null) {
 			OnGameInit();
 		}
+		yield return null;
 		currentGameState = gameState.title;
 	}
 
@@ -516,8 +519,8 @@ public class GameController : MonoBehaviour {
 		LogController.Log("guiEvent " + type + " in " + currentGameState);
 		switch (type) {
 		case GuiEvents.GuiEventType.Play:
-			if (currentGameState != gameState.playing && currentGameState != gameState.pauseMenu
-				&& currentGameState != gameState.resumeCountDown && currentGameState != gameState.askForContinue) {
+			if (currentGameState == gameState.title || currentGameState == gameState.startMenu
+				|| currentGameState == gameState.gameOver || currentGameState == gameState.characterStore) {
 				startRun();
 			}
 			break;

@@ -39,7 +39,7 @@ public class RoadController : MonoBehaviour {
 	public int tunnelInteriorCells = 3;
 	public float turnChance = 0.25f;
 	public float tChance = 0.35f;
-	public float obstacleChance = 0.35f;
+	public float obstacleChance = 0.5f;
 	public float coinChance = 0.5f;
 	public float bombChance = 0.08f;
 	public float staminaChance = 0.08f;

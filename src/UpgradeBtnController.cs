@@ -6,6 +6,7 @@ using System;
 /// </summary>
 public class UpgradeBtnController : MonoBehaviour 
 {
+    [System.Xml.Serialization.XmlType("UpgradeUtilityType")]
     public enum UtilityType
     {
 		Helmet,

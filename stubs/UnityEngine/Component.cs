@@ -9,39 +9,26 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject gameObjectValue;
-		public GameObject gameObject { get { return gameObjectValue; } }
-		public Transform transform { get { return gameObjectValue == null ? null : gameObjectValue.transform; } }
+		public GameObject gameObject => gameObjectValue;
+		public Transform transform => gameObjectValue == null ? null : gameObjectValue.transform;
 		public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
 		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
-		public bool CompareTag(string tag) { return gameObjectValue.tag == tag; }
+		public bool CompareTag(string tag) => gameObjectValue.tag == tag;
 
-		public T GetComponent<T>() where T : Component { return gameObjectValue.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
-		public Component GetComponent(string type) { return gameObjectValue.GetComponent(type); }
-		public T[] GetComponents<T>() where T : Component { return gameObjectValue.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return gameObjectValue.GetComponents(type); }
-		public T GetComponentInChildren<T>() where T : Component { return gameObjectValue.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) where T : Component { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return gameObjectValue.GetComponentInChildren(type); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return gameObjectValue.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObjectValue.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() where T : Component { return gameObjectValue.GetComponentInParent<T>(); }
+		public T GetComponent<T>() where T : Component => gameObjectValue.GetComponent<T>();
+		public Component GetComponent(Type type) => gameObjectValue.GetComponent(type);
+		public Component GetComponent(string type) => gameObjectValue.GetComponent(type);
+		public T[] GetComponents<T>() where T : Component => gameObjectValue.GetComponents<T>();
+		public T GetComponentInChildren<T>(bool includeInactive = false) where T : Component => gameObjectValue.GetComponentInChildren<T>(includeInactive);
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component => gameObjectValue.GetComponentsInChildren<T>(includeInactive);
 
-		public void SendMessage(string methodName) { gameObjectValue.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { gameObjectValue.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObjectValue.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectValue.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { gameObjectValue.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { gameObjectValue.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { gameObjectValue.BroadcastMessage(methodName, parameter, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) => gameObjectValue.SendMessage(methodName, null, options);
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObjectValue.SendMessage(methodName, value, options);
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObjectValue.BroadcastMessage(methodName, parameter, options);
 
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public AudioSource audio => GetComponent<AudioSource>();
+		public Animation animation => GetComponent<Animation>();
+		public Renderer renderer => GetComponent<Renderer>();
 
 		// Engine components are cloned memberwise; these reset the runtime state and deep-copy their own lists.
 		internal virtual void ResetClone() { destroyed = false; gameObjectValue = null; }
@@ -54,16 +41,6 @@ namespace UnityEngine
 			FrameLoop.components.Remove(this);
 			if (detach) gameObjectValue.components.Remove(this);
 		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-				if (t != null) return t;
-			}
-			return null;
-		}
 	}
 
 	public class Behaviour : Component
@@ -74,7 +51,6 @@ namespace UnityEngine
 			get { return _enabled; }
 			set { _enabled = value; if (gameObjectValue != null && gameObjectValue.wasActive) EnabledChanged(); }
 		}
-		public bool isActiveAndEnabled { get { return _enabled && gameObjectValue.activeInHierarchy; } }
 		internal virtual void ActiveChanged(bool active) { }
 		internal virtual void EnabledChanged() { }
 	}
@@ -112,11 +88,11 @@ namespace UnityEngine
 			base.DestroyComponent(detach);
 		}
 
-		public static void print(object message) { Debug.Log(message); }
+		public static void print(object message) => Debug.Log(message);
 
 		// Coroutines ------------------------------------------------------------------------------
-		public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
+		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo m = Messages.Find(GetType(), methodName, value);
@@ -124,7 +100,6 @@ namespace UnityEngine
 			var routine = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
 			return routine == null ? null : Begin(routine, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Begin(routine, null); }
 		Coroutine Begin(IEnumerator routine, string methodName)
 		{
 			if (gameObjectValue == null || !gameObjectValue.wasActive)
@@ -141,26 +116,20 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in FrameLoop.coroutines) if (c.owner == this && c.method == methodName) c.done = true;
 		}
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in FrameLoop.coroutines) if (c.owner == this && c.routine == routine) c.done = true;
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in FrameLoop.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
 		}
 
 		// Invoke ----------------------------------------------------------------------------------
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
+		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			FrameLoop.invokes.Add(new Invocation { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
 		}
-		public void CancelInvoke() { FrameLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
-		public void CancelInvoke(string methodName) { FrameLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
-		public bool IsInvoking() { return FrameLoop.invokes.Exists(i => ReferenceEquals(i.owner, this)); }
-		public bool IsInvoking(string methodName) { return FrameLoop.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
+		public void CancelInvoke() => FrameLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
+		public void CancelInvoke(string methodName) => FrameLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
+		public bool IsInvoking(string methodName) => FrameLoop.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
 	}
 
 	internal class Invocation
@@ -174,7 +143,7 @@ namespace UnityEngine
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+		public WaitForSeconds(float seconds) => this.seconds = seconds;
 	}
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
@@ -252,7 +221,7 @@ namespace UnityEngine
 			return zero ?? one;
 		}
 
-		internal static bool Has(object target, string name) { return All(target.GetType(), name).Length > 0; }
+		internal static bool Has(object target, string name) => All(target.GetType(), name).Length > 0;
 
 		internal static bool Send(object target, string name, object arg)
 		{

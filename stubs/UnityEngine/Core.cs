@@ -37,17 +37,17 @@ namespace UnityEngine
 		public static Vector3 acceleration;
 
 		// Host: the key goes down for the next frame only (held that frame, released the frame after).
-		public static void PressKey(KeyCode key) { pending.Add(key); }
+		public static void PressKey(KeyCode key) => pending.Add(key);
 		// Host: touches seen during the next frame only.
-		public static void SetTouches(params Touch[] touches) { pendingTouches = touches; }
-		public static void SetAcceleration(Vector3 value) { acceleration = value; }
+		public static void SetTouches(params Touch[] touches) => pendingTouches = touches;
+		public static void SetAcceleration(Vector3 value) => acceleration = value;
 
-		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int index) { return current[index]; }
+		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+		public static bool GetKey(KeyCode key) => down.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+		public static Touch[] touches => (Touch[])current.Clone();
+		public static int touchCount => current.Length;
+		public static Touch GetTouch(int index) => current[index];
 
 		internal static void NextFrame()
 		{
@@ -103,20 +103,20 @@ namespace UnityEngine
 			set { _persistentDataPath = value; if (value != null) Directory.CreateDirectory(value); }
 		}
 		public static void Quit() { Debug.Log("Application.Quit"); quitRequested = true; }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+		public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
 	}
 
 	public static class Debug
 	{
 		// Host: every line logged, with its kind ("Log", "Warning", "Error", "Exception").
 		public static event Action<string, string> logged;
-		public static void Log(object message) { Write("Log", message); }
-		public static void Log(object message, Object context) { Write("Log", message); }
-		public static void LogWarning(object message) { Write("Warning", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning", message); }
-		public static void LogError(object message) { Write("Error", message); }
-		public static void LogError(object message, Object context) { Write("Error", message); }
-		public static void LogException(Exception exception) { Write("Exception", exception); }
+		public static void Log(object message) => Write("Log", message);
+		public static void Log(object message, Object context) => Write("Log", message);
+		public static void LogWarning(object message) => Write("Warning", message);
+		public static void LogWarning(object message, Object context) => Write("Warning", message);
+		public static void LogError(object message) => Write("Error", message);
+		public static void LogError(object message, Object context) => Write("Error", message);
+		public static void LogException(Exception exception) => Write("Exception", exception);
 		static void Write(string kind, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -127,7 +127,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
 		{
@@ -154,8 +154,8 @@ namespace UnityEngine
 		static List<string> labels = new List<string>(), buttons = new List<string>();
 
 		// Host: the button with this text reports a click during the next OnGUI pass.
-		public static void Press(string text) { pressed.Add(text); }
-		public static void Label(Rect position, string text) { labels.Add(text); }
+		public static void Press(string text) => pressed.Add(text);
+		public static void Label(Rect position, string text) => labels.Add(text);
 		public static bool Button(Rect position, string text)
 		{
 			buttons.Add(text);
@@ -170,11 +170,11 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public T Call<T>(string methodName, params object[] args) => default(T);
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T CallStatic<T>(string methodName, params object[] args) => default(T);
+		public T Get<T>(string fieldName) => default(T);
+		public T GetStatic<T>(string fieldName) => default(T);
 		public void Set<T>(string fieldName, T val) { }
 		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }

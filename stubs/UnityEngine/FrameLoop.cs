@@ -86,7 +86,7 @@ namespace UnityEngine
 				if (!b.destroyed && b.gameObject.wasActive) Messages.Send(b, message, arg);
 		}
 
-		public static void Quit() { SendToAll("OnApplicationQuit", null); }
+		public static void Quit() => SendToAll("OnApplicationQuit", null);
 
 		// Destroys every object and clears the engine's state so a new scene can be built.
 		public static void Reset()

@@ -27,9 +27,9 @@ namespace UnityEngine
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return activeSelfValue; } }
+		public Transform transform => _transform;
+		public GameObject gameObject => this;
+		public bool activeSelf => activeSelfValue;
 		public bool activeInHierarchy
 		{
 			get
@@ -47,11 +47,15 @@ namespace UnityEngine
 		}
 		public void SetActiveRecursively(bool state)
 		{
-			activeSelfValue = state;
-			foreach (Transform c in _transform.children.ToArray()) c.gameObject.SetActiveRecursively(state);
+			SetAll(_transform, state);
 			Refresh();
 		}
-		public bool CompareTag(string tag) { return this.tag == tag; }
+		static void SetAll(Transform t, bool state)
+		{
+			t.gameObject.activeSelfValue = state;
+			foreach (Transform c in t.children) SetAll(c, state);
+		}
+		public bool CompareTag(string tag) => this.tag == tag;
 
 		// Tells components about activation changes in this subtree (Awake, OnEnable, OnDisable).
 		internal void Refresh()
@@ -77,14 +81,12 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			if (wasActive && c is Behaviour) ((Behaviour)c).ActiveChanged(true);
 			return c;
 		}
-		public Component AddComponent(string className) { return AddComponent(Component.FindType(className)); }
 
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)
@@ -100,25 +102,13 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
-		public Component[] GetComponents(Type type) { return Collect(type, false, false); }
-		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-		public T GetComponentInChildren<T>(bool includeInactive) where T : Component { return (T)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		public Component[] GetComponents(Type type) => Collect(type, false, false);
+		public T GetComponentInChildren<T>(bool includeInactive = false) where T : Component
 		{
-			Component[] all = Collect(type, true, includeInactive);
+			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : null;
 		}
-		public T[] GetComponentsInChildren<T>() where T : Component { return (T[])Collect(typeof(T), true, false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return (T[])Collect(typeof(T), true, includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return Collect(type, true, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Collect(type, true, includeInactive); }
-		public T GetComponentInParent<T>() where T : Component
-		{
-			for (Transform t = _transform; t != null; t = t.parentValue)
-				if (t.gameObject.activeInHierarchy) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return null;
-		}
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return (T[])Collect(typeof(T), true, includeInactive); }
 
 		Component[] Collect(Type type, bool children, bool includeInactive)
 		{
@@ -138,18 +128,13 @@ namespace UnityEngine
 		}
 
 		// Messages --------------------------------------------------------------------------------
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
@@ -198,7 +183,7 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag);
@@ -213,11 +198,8 @@ namespace UnityEngine
 		}
 
 		// Shortcuts -------------------------------------------------------------------------------
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public AudioSource audio => GetComponent<AudioSource>();
+		public Animation animation => GetComponent<Animation>();
+		public Renderer renderer => GetComponent<Renderer>();
 	}
 }

@@ -8,9 +8,8 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public float fieldOfView = 60f, orthographicSize = 5f;
 		public bool orthographic;
-		public int cullingMask = -1;
 		public static Camera main
 		{
 			get
@@ -24,11 +23,11 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera mainCamera { get { return main; } }
-		public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
+		public static Camera mainCamera => main;
+		public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
 
 		// Camera space: x right, y up, z forward; the screen is in pixels with (0,0) at bottom left.
-		float HalfHeight(float z) { return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
+		float HalfHeight(float z) => orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
@@ -62,12 +61,12 @@ namespace UnityEngine
 		public bool enabled;
 		public WrapMode wrapMode;
 		internal float targetWeight, fadeRate;
-		public float length { get { return clip == null ? 0f : clip.length; } }
+		public float length => clip == null ? 0f : clip.length;
 		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 	}
 
 	// A state plays for its clip's length, then stops (Once) or goes on (Loop, PingPong, ClampForever).
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -75,24 +74,21 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 		string queued;
 
-		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
-		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
+		public AnimationState this[string name] => states.Find(s => s.name == name);
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			RemoveClip(newName);
+			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode });
 			if (this.clip == null) this.clip = clip;
 		}
-		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
-		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
+		public bool isPlaying => states.Exists(s => s.enabled);
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
-		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(string animation) { return Fade(animation, 0f) != null; }
-		public void CrossFade(string animation) { Fade(animation, 0.3f); }
-		public void CrossFade(string animation, float fadeLength) { Fade(animation, fadeLength); }
+		public bool Play() => clip != null && Play(clip.name);
+		public bool Play(string animation) => Fade(animation, 0f) != null;
+		public void CrossFade(string animation) => Fade(animation, 0.3f);
+		public void CrossFade(string animation, float fadeLength) => Fade(animation, fadeLength);
 		AnimationState Fade(string animation, float fadeLength)
 		{
 			AnimationState target = this[animation];
@@ -102,13 +98,13 @@ namespace UnityEngine
 			{
 				if (!s.enabled && s != target) continue;
 				s.targetWeight = s == target ? 1f : 0f;
-				s.fadeRate = fadeLength > 0f ? 1f / fadeLength : float.PositiveInfinity;
+				s.fadeRate = fadeLength > 0f ? 1f / fadeLength : 1e9f;
 				if (fadeLength <= 0f) { s.weight = s.targetWeight; if (s != target) Stop(s); }
 			}
 			target.enabled = true;
 			return target;
 		}
-		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f); }
+		public AnimationState CrossFadeQueued(string animation) => CrossFadeQueued(animation, 0.3f);
 		public AnimationState CrossFadeQueued(string animation, float fadeLength)
 		{
 			if (!isPlaying) return Fade(animation, fadeLength);
@@ -118,7 +114,6 @@ namespace UnityEngine
 		public void Stop() { foreach (AnimationState s in states) Stop(s); queued = null; }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) Stop(s); }
 		static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; }
-		public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
 
 		internal override void Tick(float dt)
 		{
@@ -157,12 +152,6 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time)); }
-		public int length { get { return keys.Length; } }
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float t = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-		}
 		// Hermite interpolation between keys, clamped outside them.
 		public float Evaluate(float time)
 		{
@@ -193,11 +182,10 @@ namespace UnityEngine
 		public float volume = 1f, pitch = 1f, time;
 		public bool loop, mute, playOnAwake = true;
 		bool playing;
-		public bool isPlaying { get { return playing; } }
+		public bool isPlaying => playing;
 		internal override void ActiveChanged(bool active) { if (active && playOnAwake && enabled) Play(); }
 		public void Play() { if (clip != null) { playing = true; time = 0f; } }
 		public void Stop() { playing = false; time = 0f; }
-		public void Pause() { playing = false; }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		internal override void Tick(float dt)
@@ -207,12 +195,6 @@ namespace UnityEngine
 			time += dt * pitch;
 			if (time >= clip.length) { if (loop && clip.length > 0f) time %= clip.length; else Stop(); }
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class Texture : Object
@@ -242,21 +224,13 @@ namespace UnityEngine
 	{
 		public Color color = Color.white;
 		public Texture mainTexture;
-		Dictionary<string, object> properties = new Dictionary<string, object>();
-		public Material() { }
-		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; properties = new Dictionary<string, object>(source.properties); }
-		public void SetColor(string propertyName, Color value) { if (propertyName == "_Color") color = value; else properties[propertyName] = value; }
-		public Color GetColor(string propertyName) { object v; return propertyName == "_Color" ? color : properties.TryGetValue(propertyName, out v) ? (Color)v : Color.black; }
-		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? (float)v : 0f; }
-		public void SetTexture(string propertyName, Texture value) { if (propertyName == "_MainTex") mainTexture = value; else properties[propertyName] = value; }
 	}
 
 	public class Renderer : Component
 	{
 		public bool enabled = true;
 		public Material[] sharedMaterials = new Material[0];
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public Material sharedMaterial
 		{
 			get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
@@ -264,7 +238,7 @@ namespace UnityEngine
 		}
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
-		internal override void Remap(Dictionary<object, object> map) { sharedMaterials = (Material[])sharedMaterials.Clone(); }
+		internal override void Remap(Dictionary<object, object> map) => sharedMaterials = (Material[])sharedMaterials.Clone();
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
@@ -278,30 +252,24 @@ namespace UnityEngine
 		public Vector3 center, size = Vector3.one;
 	}
 
-	// Emits while playing; particleCount counts what was emitted and not yet faded (one second each).
+	// Plays until stopped (or for its duration when not looping); Emit counts particles.
 	public class ParticleSystem : Component
 	{
-		public float emissionRate = 10f, duration = 5f, startLifetime = 1f;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
+		public float emissionRate = 10f, duration = 5f;
+		public bool loop = true, playOnAwake = true;
 		public int particleCount;
 		bool playing, awoke;
-		float age, carry;
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing && particleCount == 0; } }
+		float age;
+		public bool isPlaying => playing;
 		public void Play() { playing = true; age = 0f; }
-		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void Clear() { particleCount = 0; }
-		public void Emit(int count) { particleCount += count; }
+		public void Stop() => playing = false;
+		public void Clear() => particleCount = 0;
+		public void Emit(int count) => particleCount += count;
 		internal override void Tick(float dt)
 		{
 			if (!gameObject.activeInHierarchy) return;
 			if (!awoke) { awoke = true; if (playOnAwake) Play(); }
-			if (particleCount > 0) particleCount = Math.Max(0, particleCount - (int)Math.Ceiling(particleCount * dt / Math.Max(startLifetime, dt)));
-			if (!playing) return;
-			age += dt;
-			if (!loop && age >= duration) { playing = false; return; }
-			if (enableEmission) { carry += emissionRate * dt; particleCount += (int)carry; carry -= (int)carry; }
+			if (playing && !loop && (age += dt) >= duration) playing = false;
 		}
 	}
 
@@ -309,8 +277,8 @@ namespace UnityEngine
 	{
 		byte[] _bytes;
 		public TextAsset() : this("") { }
-		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
-		public TextAsset(byte[] bytes) { _bytes = bytes; }
+		public TextAsset(string text) => _bytes = Encoding.UTF8.GetBytes(text);
+		public TextAsset(byte[] bytes) => _bytes = bytes;
 		public string text
 		{
 			get
@@ -319,6 +287,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(_bytes, skip, _bytes.Length - skip);
 			}
 		}
-		public byte[] bytes { get { return _bytes; } }
+		public byte[] bytes => _bytes;
 	}
 }

@@ -12,23 +12,22 @@ namespace UnityEngine
 		internal bool destroyed;
 		string _name = "";
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return RuntimeHelpers.GetHashCode(this); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+		public override string ToString() => name + " (" + GetType().FullName + ")";
 
-		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
+		static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+		public static implicit operator bool(Object o) => !IsNull(o);
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = IsNull(a), bn = IsNull(b);
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
-		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
-		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
+		public static bool operator !=(Object a, Object b) => !(a == b);
+		public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
+		public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
 		// Instantiate -------------------------------------------------------------------------
-		public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
+		public static Object Instantiate(Object original) => Clone(original, false, Vector3.zero, Quaternion.identity);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
@@ -44,8 +43,11 @@ namespace UnityEngine
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CloneTree(src, map);
 			foreach (var pair in map)
-				if (pair.Key is Component && !(pair.Key is Transform))
-					CopyFields(pair.Key, pair.Value, map);
+			{
+				if (!(pair.Key is Component) || pair.Key is Transform) continue;
+				if (pair.Key.GetType().Namespace == "UnityEngine") ((Component)pair.Value).Remap(map);
+				else CopyFields(pair.Key, pair.Value, typeof(MonoBehaviour), map, 0);
+			}
 			root.name = src.name + "(Clone)";
 			Transform t = root.transform;
 			t.localScale = src.transform.localScale;
@@ -89,24 +91,23 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Copies the fields Unity would serialize: public or [SerializeField], not [NonSerialized].
-		static void CopyFields(object src, object dst, Dictionary<object, object> map)
+		// Copies the fields Unity would serialize: public or [SerializeField], not [NonSerialized] nor readonly.
+		static void CopyFields(object src, object dst, Type stop, Dictionary<object, object> map, int depth)
 		{
-			Type stop = src is Component ? typeof(MonoBehaviour) : typeof(object);
-			if (src.GetType().Namespace == "UnityEngine" && src is Component) { ((Component)dst).Remap(map); return; }
-			for (Type t = src.GetType(); t != null && t != stop && t != typeof(object); t = t.BaseType)
+			for (Type t = src.GetType(); t != stop && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
 					object v;
-					if (CopyValue(f.GetValue(src), f.FieldType, map, 0, out v)) f.SetValue(dst, v);
+					if (CopyValue(f.GetValue(src), f.FieldType, map, depth, out v)) f.SetValue(dst, v);
 				}
 		}
 
-		internal static bool CopyValue(object v, Type type, Dictionary<object, object> map, int depth, out object result)
+		// Object references inside the cloned tree point to the clones; arrays, lists and [Serializable] classes are copied.
+		static bool CopyValue(object v, Type type, Dictionary<object, object> map, int depth, out object result)
 		{
 			result = v;
-			if (v == null || type.IsValueType || v is string) return true;
+			if (v == null || v.GetType().IsValueType || v is string) return true;
 			if (v is Object)
 			{
 				object m;
@@ -117,40 +118,35 @@ namespace UnityEngine
 			if (v is Array)
 			{
 				var a = (Array)v;
-				var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) { object e; if (CopyValue(a.GetValue(i), n.GetType().GetElementType(), map, depth + 1, out e)) n.SetValue(e, i); }
+				Type et = a.GetType().GetElementType();
+				var n = Array.CreateInstance(et, a.Length);
+				for (int i = 0; i < a.Length; i++) { object e; if (CopyValue(a.GetValue(i), et, map, depth + 1, out e)) n.SetValue(e, i); }
 				result = n; return true;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
-				var l = (IList)v;
 				var n = (IList)Activator.CreateInstance(v.GetType());
-				Type et = type.GetGenericArguments()[0];
-				foreach (object x in l) { object e; CopyValue(x, et, map, depth + 1, out e); n.Add(e); }
+				foreach (object x in (IList)v) { object e; CopyValue(x, type.GetGenericArguments()[0], map, depth + 1, out e); n.Add(e); }
 				result = n; return true;
 			}
-			if (!v.GetType().IsDefined(typeof(SerializableAttribute), false) || v is Delegate || v is IEnumerable) return false;
-			object o = RuntimeHelpers.GetUninitializedObject(v.GetType());
-			for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					object e;
-					if (!f.IsDefined(typeof(NonSerializedAttribute), false) && CopyValue(f.GetValue(v), f.FieldType, map, depth + 1, out e)) f.SetValue(o, e);
-				}
-			result = o; return true;
+			Type vt = v.GetType();
+			if (!vt.IsDefined(typeof(SerializableAttribute), false) || v is Delegate || v is IEnumerable) return false;
+			ConstructorInfo ctor = vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			result = ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(vt);
+			CopyFields(v, result, typeof(object), map, depth + 1);
+			return true;
 		}
 
 		// Destroy -------------------------------------------------------------------------------
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj) => Destroy(obj, 0f);
 		public static void Destroy(Object obj, float t)
 		{
 			if (IsNull(obj)) return;
 			if (t > 0f) FrameLoop.delayedDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 			else FrameLoop.toDestroy.Add(obj);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyNow(obj); }
-		public static void DestroyObject(Object obj) { Destroy(obj); }
+		public static void DestroyImmediate(Object obj) => DestroyNow(obj);
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) { }
 
 		internal static void DestroyNow(Object obj)
@@ -168,8 +164,7 @@ namespace UnityEngine
 			Object[] all = FindObjectsOfType(type);
 			return all.Length > 0 ? all[0] : null;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>();
@@ -194,15 +189,10 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type a, Type b) { m_Type0 = a; m_Type1 = b; }
-		public RequireComponent(Type a, Type b, Type c) { m_Type0 = a; m_Type1 = b; m_Type2 = c; }
+		public Type m_Type0;
+		public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
 	}
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
 }
 
 // Only named by a using directive in the scripts.

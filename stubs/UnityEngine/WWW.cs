@@ -45,11 +45,11 @@ namespace UnityEngine
 			catch (Exception e) { _error = e.InnerException != null ? e.InnerException.Message : e.Message; }
 		}
 
-		public bool isDone { get { return task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public string error { get { return isDone ? _error : null; } }
-		public byte[] bytes { get { return isDone ? _bytes : new byte[0]; } }
-		public string text { get { return isDone ? Encoding.UTF8.GetString(_bytes) : ""; } }
+		public bool isDone => task.IsCompleted;
+		public float progress => isDone ? 1f : 0f;
+		public string error => isDone ? _error : null;
+		public byte[] bytes => isDone ? _bytes : new byte[0];
+		public string text => isDone ? Encoding.UTF8.GetString(_bytes) : "";
 		public Texture2D texture
 		{
 			get
@@ -58,7 +58,7 @@ namespace UnityEngine
 				return _texture;
 			}
 		}
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+		public static string EscapeURL(string s) => Uri.EscapeDataString(s);
 		public void Dispose() { }
 	}
 
@@ -71,7 +71,7 @@ namespace UnityEngine
 			if (body.Length > 0) body.Append('&');
 			body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
 		}
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public byte[] data { get { return Encoding.UTF8.GetBytes(body.ToString()); } }
+		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+		public byte[] data => Encoding.UTF8.GetBytes(body.ToString());
 	}
 }

@@ -1,0 +1,137 @@
+// The start: plays the host's part (Unity, the scene and the player's fingers). It builds the
+// scene, then runs the frame loop on commands read from standard input, one a line.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	public const float FrameTime = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		Scene scene = Start();
+		string line;
+		while ((line = Console.In.ReadLine()) != null)
+		{
+			if (!Run(scene, line)) break;
+		}
+		FrameLoop.Quit();
+		FrameLoop.Step(FrameTime);
+		return 0;
+	}
+
+	// Builds the scene and prints what a player would see change.
+	public static Scene Start()
+	{
+		Scene.Reset();
+		Scene scene = Scene.Build();
+		GameController.OnGameStateChanged += (from, to) => Scene.Print("STATE " + from + " -> " + to);
+		// floats are shown whole, and a line only when what it shows changes
+		System.Collections.Generic.Dictionary<UIPropertyType, string> shown = new System.Collections.Generic.Dictionary<UIPropertyType, string>();
+		MenuController.OnPropertyChanged += (type, value) => {
+			string text = value is float ? ((float)value).ToString("0") : value.ToString();
+			string last;
+			if (shown.TryGetValue(type, out last) && last == text) return;
+			shown[type] = text;
+			Scene.Print("HUD " + type + " = " + text);
+		};
+		FrameLoop.Step(FrameTime);
+		FrameLoop.Step(FrameTime);
+		return scene;
+	}
+
+	// Runs one command; false ends the run.
+	public static bool Run(Scene scene, string line)
+	{
+		string[] w = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0 || w[0].StartsWith("#")) return true;
+		Scene.Print("> " + line.Trim());
+		switch (w[0])
+		{
+		case "wait":
+			FrameLoop.Run(w.Length > 1 ? float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, FrameTime);
+			break;
+		case "key":
+			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1] + "Arrow"));
+			FrameLoop.Step(FrameTime);
+			break;
+		case "click":
+		case "press":
+			GameObject go = GameObject.Find(w[1]);
+			if (go == null)
+			{
+				Scene.Print("no active object named " + w[1]);
+				break;
+			}
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (w[0] == "click") go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			FrameLoop.Step(FrameTime);
+			break;
+		case "send":
+			GameObject target = GameObject.Find(w[1].Split(' ')[0]);
+			string[] rest = w[2].Split(new char[] { ' ' }, 2);
+			if (target == null)
+			{
+				Scene.Print("no active object named " + w[1]);
+				break;
+			}
+			if (rest.Length > 1) target.SendMessage(rest[0], rest[1]);
+			else target.SendMessage(rest[0]);
+			FrameLoop.Step(FrameTime);
+			break;
+		case "gui":
+			GUI.Press(line.Trim().Substring(4));
+			FrameLoop.Step(FrameTime);
+			Scene.Print("GUI " + string.Join(" | ", GUI.lastLabels));
+			break;
+		case "print":
+			Print(scene);
+			break;
+		case "quit":
+			return false;
+		default:
+			Scene.Print("unknown command: " + w[0]);
+			break;
+		}
+		return true;
+	}
+
+	public static void Print(Scene scene)
+	{
+		GameController g = scene.game;
+		Scene.Print("state=" + g.currentGameState
+			+ " score=" + g.currentScore
+			+ " distance=" + scene.player.distanceTravelled
+			+ " coins=" + g.currentCoins
+			+ " multiplier=" + g.currentMultiplier
+			+ " stamina=" + g._CurrentStamina.ToString("0.0")
+			+ " currency=" + PlayerData.currency
+			+ " gems=" + PlayerData.gems
+			+ " highscore=" + PlayerData.highestScore
+			+ " topView=" + scene.menu.GetTopView()
+			+ " view=" + scene.menu.currentView);
+		RoadCell cell = scene.player.currentCell;
+		if (cell != null)
+		{
+			Scene.Print("cell=" + cell.type + " heading=" + scene.player.currentDirection
+				+ " progress=" + scene.player.cellProgress.ToString("0.00")
+				+ " action=" + scene.player.currentAction
+				+ " death=" + scene.player.deathReason
+				+ " next=" + RoadAhead(cell));
+		}
+	}
+
+	static string RoadAhead(RoadCell cell)
+	{
+		string s = "";
+		RoadCell c = cell;
+		for (int i = 0; i < 4 && c != null; i++)
+		{
+			c = c.getNext(c.getCellProgressDirection(0.75f, c.direction, c.direction));
+			if (c != null) s += c.type + "(" + c.direction + ") ";
+		}
+		return s;
+	}
+}
