@@ -25,6 +25,9 @@ public static class Program
 	public static Scene Start()
 	{
 		Scene.Reset();
+		// the same road each start, so a command file plays the same run
+		string seed = Environment.GetEnvironmentVariable("GAME_SEED");
+		UnityEngine.Random.seed = seed != null ? int.Parse(seed) : 1;
 		Scene scene = Scene.Build();
 		GameController.OnGameStateChanged += (from, to) => Scene.Print("STATE " + from + " -> " + to);
 		// floats are shown whole, and a line only when what it shows changes
@@ -112,6 +115,16 @@ public static class Program
 			+ " highscore=" + PlayerData.highestScore
 			+ " topView=" + scene.menu.GetTopView()
 			+ " view=" + scene.menu.currentView);
+		// the labels of the views on show
+		string labels = "";
+		foreach (UIViewComponent v in UnityEngine.Object.FindObjectsOfType(typeof(UIViewComponent)))
+		{
+			foreach (UILabel l in v.GetComponentsInChildren<UILabel>())
+			{
+				if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) labels += " " + l.name + "=" + l.text;
+			}
+		}
+		Scene.Print("labels:" + labels);
 		RoadCell cell = scene.player.currentCell;
 		if (cell != null)
 		{

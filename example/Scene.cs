@@ -228,6 +228,7 @@ public class Scene
 		ChaserController chaser = s.chaser = Add<ChaserController>(chaserGo);
 		chaser.gameController = game;
 		chaser.clipsRun = Clips(chaserAnim, "chaser_run");
+		Clips(chaserAnim, "run");
 		chaser.clipsJump = Clips(chaserAnim, "chaser_jump");
 		chaser.clipsDuck = Clips(chaserAnim, "chaser_duck");
 		chaser.clipsEatPlayer = Clips(chaserAnim, "chaser_eat");

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Camera, Animation, audio, renderers, materials, textures, particles, colliders.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
@@ -193,7 +192,7 @@ namespace UnityEngine
 			if (!playing) return;
 			if (clip == null || !enabled || !gameObject.activeInHierarchy) { playing = false; return; }
 			time += dt * pitch;
-			if (time >= clip.length) { if (loop && clip.length > 0f) time %= clip.length; else Stop(); }
+			if (time >= clip.length) { if (!loop) Stop(); else if (clip.length > 0f) time %= clip.length; }
 		}
 	}
 
