@@ -61,7 +61,7 @@ public static class Program
 			break;
 		case "click":
 		case "press":
-			GameObject go = GameObject.Find(w[1]);
+			GameObject go = Find(w[1], w.Length > 2 ? int.Parse(w[2]) : 0);
 			if (go == null)
 			{
 				Scene.Print("no active object named " + w[1]);
@@ -84,6 +84,9 @@ public static class Program
 			else target.SendMessage(rest[0]);
 			FrameLoop.Step(FrameTime);
 			break;
+		case "tilt":
+			Input.SetAcceleration(new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), 0, 0));
+			break;
 		case "gui":
 			GUI.Press(line.Trim().Substring(4));
 			FrameLoop.Step(FrameTime);
@@ -99,6 +102,17 @@ public static class Program
 			break;
 		}
 		return true;
+	}
+
+	// The index-th active object of that name (0 is the first), as several clones share one name.
+	static GameObject Find(string name, int index)
+	{
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+		{
+			GameObject go = ((Transform)o).gameObject;
+			if (go.name == name && go.activeInHierarchy && index-- == 0) return go;
+		}
+		return null;
 	}
 
 	public static void Print(Scene scene)

@@ -162,7 +162,8 @@ public class RoadCell : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Right-hand variants use the left-hand mesh turned round.
+	/// Right-hand variants use the left-hand mesh turned round. subSet is the theme the mesh comes
+	/// from; every theme's meshes are laid the same way.
 	/// </summary>
 	public static Quaternion GetMeshOrientation(cellDirection direction, cellType type, int subSet) {
 		float yaw = 90f * (int)direction;
