@@ -237,6 +237,7 @@ public class Scene
 		s.menu = Menus(root, game, uiCamera, cameraController);
 
 		// services
+		Muneris.Facebook.Facebook.AppNamespace = AppConfigController.GetCurrentAppConfig().facebookNamespace;
 		Add<FBLeaderboardController>(Obj("FBLeaderboard", root));
 		Add<GoogleGameController>(Obj("GoogleGame", root));
 		GameObject googleButtons = Obj("GoogleButtons", root);

@@ -58,7 +58,7 @@ namespace Muneris.Takeover
 			return Array.IndexOf(events, eventName) >= 0 || eventName.StartsWith("promo");
 		}
 
-		// The request starts, finds nothing to show, fails and ends.
+		// The request starts, finds nothing to show and fails: no takeover was shown, so none ends.
 		internal static void Request(string eventName)
 		{
 			TakeoverEvent takeoverEvent = new TakeoverEvent(eventName);
@@ -66,7 +66,6 @@ namespace Muneris.Takeover
 			Debug.Log("Muneris Takeover: " + exception.Message);
 			Muneris.Answer<ITakeoverCallback>(c => c.OnTakeoverRequestStart(takeoverEvent));
 			Muneris.Answer<ITakeoverCallback>(c => c.OnTakeoverFail(takeoverEvent, exception));
-			Muneris.Answer<ITakeoverCallback>(c => c.OnTakeoveRequestEnd(takeoverEvent));
 		}
 	}
 }
