@@ -30,6 +30,11 @@ public static class Program
 		UnityEngine.Random.seed = seed != null ? int.Parse(seed) : 1;
 		Scene scene = Scene.Build();
 		GameController.OnGameStateChanged += (from, to) => Scene.Print("STATE " + from + " -> " + to);
+		// views put on and taken off the stack (loading, popups, not enough coins)
+		MenuController.OnViewAdded += v => Scene.Print("VIEW + " + v);
+		MenuController.OnViewRemoved += v => Scene.Print("VIEW - " + v);
+		// the Facebook leaderboard as it comes back (the game has no view of it)
+		FBLeaderboardController.OnScoresGet += list => Scene.Print("FB SCORES " + string.Join(", ", list.ConvertAll(i => i.name + " " + i.score)));
 		// floats are shown whole, and a line only when what it shows changes
 		System.Collections.Generic.Dictionary<UIPropertyType, string> shown = new System.Collections.Generic.Dictionary<UIPropertyType, string>();
 		MenuController.OnPropertyChanged += (type, value) => {
@@ -84,6 +89,13 @@ public static class Program
 			else target.SendMessage(rest[0]);
 			FrameLoop.Step(FrameTime);
 			break;
+		case "dialog":
+			// a game script asking yes or cancel: yes sends the method to the object
+			string[] ask = w[2].Split(new char[] { ' ' }, 2);
+			MenuController.showYesCancelDialog(GameObject.Find(w[1]), ask[0], ask.Length > 1 ? ask[1] : "", "Yes", "Cancel");
+			Scene.Print("DIALOG " + scene.menu.ui_YESCANCEL.uiLabel_YesCancel_desc.text + " [YesBtn] [CancelBtn]");
+			FrameLoop.Step(FrameTime);
+			break;
 		case "tilt":
 			Input.SetAcceleration(new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), 0, 0));
 			break;
@@ -135,10 +147,15 @@ public static class Program
 		{
 			foreach (UILabel l in v.GetComponentsInChildren<UILabel>())
 			{
-				if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) labels += " " + l.name + "=" + l.text;
+				if (l.enabled && l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) labels += " " + l.name + "=" + l.text;
 			}
 		}
 		Scene.Print("labels:" + labels);
+		StaminaBar bar = (StaminaBar)UnityEngine.Object.FindObjectOfType(typeof(StaminaBar));
+		if (bar != null && bar.gameObject.activeInHierarchy)
+		{
+			Scene.Print("stamina bar=" + bar.slider.sliderValue.ToString("0.00") + " alert=" + bar.alertScale.gameObject.activeSelf);
+		}
 		RoadCell cell = scene.player.currentCell;
 		if (cell != null)
 		{
@@ -147,6 +164,9 @@ public static class Program
 				+ " action=" + scene.player.currentAction
 				+ " death=" + scene.player.deathReason
 				+ " next=" + RoadAhead(cell));
+			Scene.Print("runner height=" + (scene.player.transform.position.y - cell.position.y).ToString("0.0")
+				+ " boost=" + scene.player.isBoosting + " invisible=" + scene.player.isInvisible
+				+ " magnet=" + scene.player.magnetActive);
 		}
 	}
 
@@ -157,7 +177,9 @@ public static class Program
 		for (int i = 0; i < 4 && c != null; i++)
 		{
 			c = c.getNext(c.getCellProgressDirection(0.75f, c.direction, c.direction));
-			if (c != null) s += c.type + "(" + c.direction + ") ";
+			if (c != null) s += c.type + "(" + c.direction + ")"
+				+ (c.powerupType != PowerupsController.PowerupType.NONE ? "[" + c.powerupType + "]" : "")
+				+ (c.staminaObject != null ? "[Stamina]" : "") + " ";
 		}
 		return s;
 	}

@@ -113,6 +113,8 @@ public class Scene
 	{
 		GameObject go = Prefab(name);
 		GameObject pickup = Obj("StaminaPickup", go);
+		// floats at the runner's height over the tile, as the coins do, so running through takes it
+		pickup.transform.localPosition = new Vector3(0, 1f, 0);
 		Add<MeshRenderer>(pickup);
 		Add<AudioSource>(pickup);
 		Add<PowerupController>(pickup).powerupType = PowerupsController.PowerupType.Stamina;
@@ -132,7 +134,9 @@ public class Scene
 		Add<InitController>(Obj("InitController", root));
 		Add<MunerisController>(Obj("MunerisController", root));
 		Add<PurchaseController>(Obj("PurchaseController", root)).purchaseAmount = new int[] { 1000, 3000, 7500, 20000, 50000 };
-		Add<AudioContainer>(Obj("AudioContainer", root));
+		// the menu sounds the store and shop buttons look up by name
+		AudioContainer audioContainer = Add<AudioContainer>(Obj("AudioContainer", root));
+		foreach (string clip in new string[] { "generic", "error", "ui_purchase", "ui_consumable", "ui_on_off_items" }) audioContainer.audioClips.Add(new AudioClip(clip, 1f));
 		AudioController audioController = Add<AudioController>(Obj("AudioController", root));
 		audioController.uiAudio = Add<AudioSource>(audioController.gameObject);
 		Obj("PoolItemParent", root).tag = "PoolItemParent";
@@ -143,10 +147,16 @@ public class Scene
 		localization.languages = new TextAsset[] { Resources.Load<TextAsset>("English") };
 		DevicesLanguageChecking languageChecking = Add<DevicesLanguageChecking>(locGo);
 		languageChecking.localization = localization;
-		languageChecking.fontReferences = new UIFont[0];
-		languageChecking.koreanFontReplacements = new UIFont[0];
-		languageChecking.thaiFontReplacements = new UIFont[0];
-		languageChecking.dynamicFontReplacements = new UIFont[0];
+		// one reference font, swapped for its replacement of the language
+		UIFont font = Add<UIFont>(Obj("MainFont", locGo));
+		languageChecking.fontReferences = new UIFont[] { font };
+		languageChecking.koreanFontReplacements = new UIFont[] { Add<UIFont>(Obj("KoreanFont", locGo)) };
+		languageChecking.thaiFontReplacements = new UIFont[] { Add<UIFont>(Obj("ThaiFont", locGo)) };
+		languageChecking.dynamicFontReplacements = new UIFont[] { Add<UIFont>(Obj("DynamicFont", locGo)) };
+		UILocalizedFont english = new UILocalizedFont();
+		english.language = "English";
+		english.font = font;
+		Add<LocalizedFontSettings>(locGo).fonts = new List<UILocalizedFont> { english };
 
 		// camera
 		GameObject camGo = Obj("Main Camera", root);
@@ -238,6 +248,10 @@ public class Scene
 
 		// services
 		Muneris.Facebook.Facebook.AppNamespace = AppConfigController.GetCurrentAppConfig().facebookNamespace;
+		// friends' scores already on Facebook: two in this game, one in another app
+		Muneris.Facebook.Facebook.FeedScore("100000000000002", "Friend Ann", 150, Muneris.Facebook.Facebook.AppNamespace);
+		Muneris.Facebook.Facebook.FeedScore("100000000000003", "Friend Bob", 20, Muneris.Facebook.Facebook.AppNamespace);
+		Muneris.Facebook.Facebook.FeedScore("100000000000004", "Friend Cat", 99999, "othergame");
 		Add<FBLeaderboardController>(Obj("FBLeaderboard", root));
 		Add<GoogleGameController>(Obj("GoogleGame", root));
 		GameObject googleButtons = Obj("GoogleButtons", root);
@@ -363,6 +377,7 @@ public class Scene
 		GuiButton("CharStoreBtn", title, GuiEvents.GuiEventType.CharacterStore);
 		GuiButton("CoinsBtn", title, GuiEvents.GuiEventType.IAP);
 		Add<VersionNum>(title).uiLabel_VersionNum = Label("VersionLabel", title);
+		Add<UILocalizeWithFont>(Add<UISprite>(Obj("TitleLogo", title)).gameObject).key = "title_logo";
 		PropertyLabel("TopScoreLabel", title, UIPropertyType.string_TopScore);
 		PropertyLabel("OwnedCoinsLabel", title, UIPropertyType.int_OwnedCoins);
 
@@ -397,6 +412,9 @@ public class Scene
 		menu.color_avaliable = Color.white;
 		menu.color_unavaliable = new Color(0.5f, 0.5f, 0.5f, 1f);
 		PropertyLabel("ContinuePriceLabel", cont, UIPropertyType.string_ContinuePrice);
+		UIEnable noContinue = Add<UIEnable>(Label("NoContinueLabel", cont, "Not enough coins").gameObject);
+		noContinue.property = UIPropertyType.bool_HasContinues;
+		noContinue.reverse = true;
 		QuestionContinueController question = Add<QuestionContinueController>(Obj("Question", cont));
 		question.multipleChoiceController = Add<MultipleChoiceController>(question.gameObject);
 		question.uiLabel_question = Label("QuestionLabel", question.gameObject);

@@ -378,6 +378,8 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
     
     public void OnFacebookApiRespond(Hashtable graphObject, Hashtable cargo, FacebookApiException exception)
     {
+        if(exception != null) OnFacebookApiFail(exception, cargo);
+        else OnFacebookApiResponse(graphObject, cargo);
     }
 
 }

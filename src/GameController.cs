@@ -321,7 +321,7 @@ public class GameController : MonoBehaviour {
 		currentGameState = gameState.gameOver;
 		int distance = playerController.distanceTravelled;
 		PlayerData.currency += currentCoins;
-		PlayerData.lastRun = currentScore;
+		PlayerData.lastRun = distance;
 		PlayerData.totalGames++;
 		if (currentScore > PlayerData.highestScore) {
 			PlayerData.highestScore = currentScore;

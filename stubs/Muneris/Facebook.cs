@@ -1,4 +1,4 @@
-// Stand-in for the Muneris SDK (Facebook: Muneris.Facebook): log-in always succeeds as a fake user; Graph calls keep posted scores and answer scores queries from them.
+// Stand-in for the Muneris SDK (Facebook: Muneris.Facebook): log-in always succeeds as a fake user; Graph calls keep posted scores and answer scores queries from them on the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -106,7 +106,14 @@ namespace Muneris.Facebook
 				error = "Unsupported method " + method;
 
 			FacebookApiException exception = error == null ? null : new FacebookApiException(error);
-			Muneris.Answer<IFacebookApiCallback>(c => c.OnFacebookApiRespond(result, cargo, exception));
+			// answered on the next frame, as the SDK answers a Graph call once it is done
+			FrameLoop.coroutines.Add(new Coroutine { routine = Answer(() => Muneris.Answer<IFacebookApiCallback>(c => c.OnFacebookApiRespond(result, cargo, exception))), frame = Time.frameCount });
+		}
+
+		static IEnumerator Answer(Action answer)
+		{
+			answer();
+			yield break;
 		}
 
 		// {"data":[{"user":{"name","id"},"score":n,"application":{"namespace"}}]}, highest first.

@@ -36,6 +36,12 @@ public static class PlayGameServices
 		return signedIn;
 	}
 
+	// Signed out, as a new process starts; tests build many scenes in one.
+	public static void ResetForTests()
+	{
+		signedIn = false;
+	}
+
 	public static void signOut()
 	{
 		Debug.Log("PlayGameServices: signOut");

@@ -88,6 +88,13 @@ namespace UnityEngine
 
 		public static void Quit() => SendToAll("OnApplicationQuit", null);
 
+		// A scene load: destroys every root object but those kept by DontDestroyOnLoad.
+		public static void LoadScene()
+		{
+			foreach (GameObject go in objects.ToArray())
+				if (!go.destroyed && go.transform.parentValue == null && !go.keptOnLoad) go.DestroyTree(true);
+		}
+
 		// Destroys every object and clears the engine's state so a new scene can be built.
 		public static void Reset()
 		{

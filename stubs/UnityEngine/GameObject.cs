@@ -12,6 +12,7 @@ namespace UnityEngine
 		Transform _transform;
 		public string tag = "Untagged";
 		public int layer;
+		internal bool keptOnLoad;	// marked by DontDestroyOnLoad
 		// Host: a prefab is never active in the scene; its clones are.
 		bool _isPrefab;
 		public bool isPrefab { get { return _isPrefab; } set { _isPrefab = value; Refresh(); } }

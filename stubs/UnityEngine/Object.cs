@@ -147,7 +147,12 @@ namespace UnityEngine
 		}
 		public static void DestroyImmediate(Object obj) => DestroyNow(obj);
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyNow(obj);
-		public static void DontDestroyOnLoad(Object target) { }
+		// Unity keeps a root object (with its children) across scene loads; FrameLoop.LoadScene reads the mark.
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target is Component ? ((Component)target).gameObject : target as GameObject;
+			if (go != null && go.transform.parent == null) go.keptOnLoad = true;
+		}
 
 		internal static void DestroyNow(Object obj)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): WWW and WWWForm, real HTTP through HttpClient.
+// Stand-in for the Unity engine (UnityEngine): WWW and WWWForm, real HTTP through HttpClient to this machine only.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -23,7 +23,18 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			// No network here but this machine: a request elsewhere fails at once, as on a device offline.
+			Uri u;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out u) || !u.IsLoopback)
+			{
+				_error = "Could not resolve host: " + (u != null ? u.Host : url);
+				task = Task.CompletedTask;
+				return;
+			}
 			task = Task.Run(() => Fetch(postData, headers));
+			// The host runs frames faster than real time: a request to this machine (the local
+			// event server) is finished here, within its frame, as it would be on a device.
+			task.Wait();
 		}
 
 		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
