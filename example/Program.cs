@@ -179,7 +179,7 @@ public static class Program
 			c = c.getNext(c.getCellProgressDirection(0.75f, c.direction, c.direction));
 			if (c != null) s += c.type + "(" + c.direction + ")"
 				+ (c.powerupType != PowerupsController.PowerupType.NONE ? "[" + c.powerupType + "]" : "")
-				+ (c.staminaObject != null ? "[Stamina]" : "") + " ";
+				+ (c.staminaObject != null ? "[Stamina]" : "") + (c.bombObject != null ? "[Bomb]" : "") + " ";
 		}
 		return s;
 	}

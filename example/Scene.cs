@@ -475,6 +475,9 @@ public class Scene
 			tt.from = Obj("FlyOffStart" + i, go).transform;
 			tt.to = Obj("FlyOffEnd" + i, go).transform;
 			tt.enabled = false;
+			// the icon reaching the bar starts the bar's fill animation
+			tt.eventReceiver = go;
+			tt.callWhenFinished = "startSliderAnimation";
 			TweenColor tc = Add<TweenColor>(fly);
 			tc.enabled = false;
 			bar.flyOff.Add(tt);

@@ -174,6 +174,7 @@ public static class StoreScenes
 		shop.uiLabel_upgrade = Label("UpgradeLabel", shop.upGradeBtn);
 		shop.uis_upgrade = Add<UISlicedSprite>(Obj("UpgradeSprite", shop.upGradeBtn));
 		shop.uis_lockCharacter = Add<UISlicedSprite>(Obj("LockCharacter", shopUi));
+		shop.showLockedSkills = true;
 		shop.go_lockAllSkills = Obj("LockAllSkills", shopUi);
 		shop.go_lockMagnet = Obj("LockMagnet", shopUi);
 		shop.go_lockHelm = Obj("LockHelm", shopUi);

@@ -118,10 +118,11 @@ public class IapAnalyticsTests : IDisposable
 	Scene ToContinueWithAFailedPack()
 	{
 		Scene s = Play.Start();
+		PlayerData.currency = 10;
 		Play.Do(s, "click PlayBtn");
 		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
 		Play.Do(s, "click ContinueBtn", "wait 2");
-		Assert.True(Logged("Muneris VirtualStore: purchase coins1 not paid"), string.Join("\n", log.FindAll(l => !l.Contains("*") && !l.StartsWith(" ")).GetRange(0, 0)) + "DBG " + string.Join("\n", log));
+		Assert.True(Logged("Muneris VirtualStore: purchase coins1 not paid"));
 		return s;
 	}
 
@@ -166,6 +167,18 @@ public class IapAnalyticsTests : IDisposable
 		Assert.Equal(GameController.gameState.askForContinue, s.game.currentGameState);
 		new MunerisCallback().OnTakeoveRequestEnd(new TakeoverEvent("continue"));
 		Assert.Equal(GameController.gameState.resumeCountDown, s.game.currentGameState);
+	}
+
+	[Fact]
+	public void APromoIsReportedOnEveryPromoFrequencyThStoreEntry()
+	{
+		Scene s = Play.Start();
+		MunerisController.GetInstance().showPromo = true;
+		MunerisController.GetInstance().promoFrequency = 2;
+		Play.Do(s, "click StoreBtn", "click StoreBackBtn");
+		Assert.False(Logged("Muneris AppEvent: promo"));
+		Play.Do(s, "click StoreBtn", "click StoreBackBtn", "click StoreBtn");
+		Assert.Single(log.FindAll(l => l.StartsWith("Muneris AppEvent: promo1")));
 	}
 
 	[Fact]

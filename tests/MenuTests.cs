@@ -143,6 +143,7 @@ public class MenuTests
 		for (float t = 0; t < 60 && !s.menu.ContainsView(UIViewType.ChangeTheme); t += 0.5f) Play.AutoRun(s, 0.5f);
 		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
 		Assert.Equal("Desert Road", Label(s, "ThemeNameLabel").text);
+		for (int k = 0; k < 12; k++) { string d = ""; foreach (string n in new[]{"Dot1_0","Dot1_1","Dot1_2","Dot2_0"}) d += Find(s,n).activeSelf ? "1" : "0"; System.Console.WriteLine("PROBE t=" + k*0.25f + " dots=" + d + " tweenScale=" + Find(s,"MapDialog").GetComponent<TweenScale>().enabled + " scale1=" + Find(s,"ThemeMarker1").transform.localScale); Play.AutoRun(s, 0.25f); }
 		Assert.Equal("UI_icon_t3", Find(s, "ThemeMarker1").GetComponent<UISlicedSprite>().spriteName);
 		Assert.Equal("UI_icon_t4", Find(s, "ThemeMarker2").GetComponent<UISlicedSprite>().spriteName);
 		Assert.False(Label(s, "DistanceToNextLabel").enabled);
