@@ -166,8 +166,17 @@ public static class Program
 				+ " next=" + RoadAhead(cell));
 			Scene.Print("runner height=" + (scene.player.transform.position.y - cell.position.y).ToString("0.0")
 				+ " boost=" + scene.player.isBoosting + " invisible=" + scene.player.isInvisible
-				+ " magnet=" + scene.player.magnetActive);
+				+ " magnet=" + scene.player.magnetActive
+				+ " hud:" + Indicator(scene.game.puBoost) + Indicator(scene.game.puInvis) + Indicator(scene.game.puMagnet));
 		}
+	}
+
+	// a power-up indicator on the HUD, "(blinking)" once its countdown has started
+	static string Indicator(GameObject go)
+	{
+		if (go == null || !go.activeSelf) return "";
+		UITweener tween = go.GetComponent<UITweener>();
+		return " " + go.name + (tween != null && tween.enabled ? "(blinking)" : "");
 	}
 
 	static string RoadAhead(RoadCell cell)

@@ -521,6 +521,7 @@ public class Scene
 		TweenScale mapTween = Add<TweenScale>(map);
 		mapTween.eventReceiver = map;
 		mapTween.callWhenFinished = "mapTweeningFinish";
+		mapTween.enabled = false;
 		Add<DialogEventController>(map);
 	}
 

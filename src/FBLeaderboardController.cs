@@ -162,6 +162,7 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
         }
         else if(_pendingApi == "postScore")
         {
+            _pendingApi = String.Empty;
             PlayerData.pendToPostHighestScore = 0;
 
             if(_afterTokenFetchAction == AfterTokenFetchAction.GetScore)

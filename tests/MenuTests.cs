@@ -134,27 +134,46 @@ public class MenuTests
 		}
 	}
 
+	static void RunToThemeChange(Scene s)
+	{
+		for (int f = 0; f < 3000 && !s.menu.ContainsView(UIViewType.ChangeTheme); f++) Play.AutoRun(s, Program.FrameTime);
+		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
+	}
+
 	[Fact]
 	public void ThemeMapShowsAfterAThemeChangeAndResetsOnLeavingTheRun()
 	{
 		Scene s = Play.Start();
 		s.settings.numCellsToSwitchTheme = 12;
 		Play.Do(s, "click PlayBtn");
-		for (float t = 0; t < 60 && !s.menu.ContainsView(UIViewType.ChangeTheme); t += 0.5f) Play.AutoRun(s, 0.5f);
-		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
+		RunToThemeChange(s);
 		Assert.Equal("Desert Road", Label(s, "ThemeNameLabel").text);
-		for (int k = 0; k < 12; k++) { string d = ""; foreach (string n in new[]{"Dot1_0","Dot1_1","Dot1_2","Dot2_0"}) d += Find(s,n).activeSelf ? "1" : "0"; System.Console.WriteLine("PROBE t=" + k*0.25f + " dots=" + d + " tweenScale=" + Find(s,"MapDialog").GetComponent<TweenScale>().enabled + " scale1=" + Find(s,"ThemeMarker1").transform.localScale); Play.AutoRun(s, 0.25f); }
 		Assert.Equal("UI_icon_t3", Find(s, "ThemeMarker1").GetComponent<UISlicedSprite>().spriteName);
 		Assert.Equal("UI_icon_t4", Find(s, "ThemeMarker2").GetComponent<UISlicedSprite>().spriteName);
-		Assert.False(Label(s, "DistanceToNextLabel").enabled);
-		Play.AutoRun(s, 0.6f);
-		Assert.True(Label(s, "DistanceToNextLabel").enabled);
-		Assert.False(Label(s, "StageCoinsLabel").enabled);
-		Play.AutoRun(s, 0.3f);
-		Assert.True(Label(s, "StageCoinsLabel").enabled);
+		Assert.False(Find(s, "Dot1_2").activeSelf);
+		// the times (s) at which the last dot, the distance, the coins show and the view goes
+		float[] at = { -1, -1, -1, -1 };
+		for (float t = Program.FrameTime; t < 3.5f; t += Program.FrameTime)
+		{
+			Play.AutoRun(s, Program.FrameTime);
+			bool[] now = { Find(s, "Dot1_2").activeSelf, Label(s, "DistanceToNextLabel").enabled,
+				Label(s, "StageCoinsLabel").enabled, !s.menu.ContainsView(UIViewType.ChangeTheme) };
+			for (int i = 0; i < 4; i++) if (now[i] && at[i] < 0) at[i] = t;
+		}
+		Assert.InRange(at[0], 0.1f, 0.4f);
+		Assert.InRange(at[1], 0.5f, 0.6f);
+		Assert.InRange(at[2], 0.75f, 0.85f);
+		Assert.InRange(at[3], 3f, 3.1f);
 		Assert.Equal(s.settings.roadDistancePerCell * 12 + "M", Label(s, "DistanceToNextLabel").text);
+
+		// the next map: a pause keeps it, going home resets it
+		RunToThemeChange(s);
+		Assert.True(Find(s, "ThemeMarker2").GetComponent<TweenScale>().enabled);
+		Play.Do(s, "click PauseBtn");
 		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
-		Play.AutoRun(s, 2.2f);
+		Play.Do(s, "click HomeBtn");
 		Assert.False(s.menu.ContainsView(UIViewType.ChangeTheme));
+		Assert.False(Find(s, "ThemeMarker2").GetComponent<TweenScale>().enabled);
+		Assert.False(Object.FindObjectOfType<ChangeThemeViewController>().IsInvoking("doterLineAnimation"));
 	}
 }

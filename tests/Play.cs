@@ -12,9 +12,7 @@ public static class Play
 	public static Scene Start(string saveFolder = null)
 	{
 		Application.persistentDataPath = saveFolder ?? Directory.CreateTempSubdirectory("game-").FullName;
-		// the Muneris stand-in keeps callbacks across scenes, as one process would: start clean
 		Muneris.Muneris.ResetForTests();
-		PlayGameServices.ResetForTests();
 		return Program.Start();
 	}
 

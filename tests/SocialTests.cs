@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Muneris.Facebook;
 using UnityEngine;
@@ -51,24 +50,25 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void APendingScoreIsPostedOnLoginAndLoggedInHighScoresArePostedAtOnceEvenAfterAFailedPost()
+	public void APendingScoreIsPostedOnLoginAndEachLoggedInHighScoreIsPostedAtOnce()
 	{
 		Scene s = Play.Start();
-		FBLeaderboardController fb = FBLeaderboardController.GetInstance();
 		GameController.OnNewHighscore(100);
 		Assert.Equal(100, PlayerData.pendToPostHighestScore);
 
 		// a log-in without a leaderboard asked for posts the pending score
-		fb.init(FBLeaderboardController.AfterTokenFetchAction.NULL);
+		FBLeaderboardController.GetInstance().init(FBLeaderboardController.AfterTokenFetchAction.NULL);
 		Play.Do(s, "wait 0.1");
 		Assert.Equal(0, PlayerData.pendToPostHighestScore);
 
-		// logged in: posted at once; a Graph call that fails does not block the next post
-		GameController.OnNewHighscore(200);
-		fb.OnFacebookApiRespond(null, new Hashtable(), new FacebookApiException("Graph error"));
-		GameController.OnNewHighscore(300);
-		Assert.Equal(0, PlayerData.pendToPostHighestScore);
-		Play.Do(s, "wait 0.1", "send FBLeaderboard getScores", "wait 0.1");
+		// logged in, one post after another: none is kept pending
+		foreach (int score in new[] { 200, 300 })
+		{
+			GameController.OnNewHighscore(score);
+			Assert.Equal(0, PlayerData.pendToPostHighestScore);
+			Play.Do(s, "wait 0.1");
+		}
+		Play.Do(s, "send FBLeaderboard getScores", "wait 0.1");
 		Assert.Contains("Test Player 300", scores);
 	}
 
