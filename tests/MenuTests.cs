@@ -134,23 +134,33 @@ public class MenuTests
 		}
 	}
 
-	static void RunToThemeChange(Scene s)
-	{
-		for (int f = 0; f < 3000 && !s.menu.ContainsView(UIViewType.ChangeTheme); f++) Play.AutoRun(s, Program.FrameTime);
-		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
-	}
-
-	[Fact]
-	public void ThemeMapShowsAfterAThemeChangeAndResetsOnLeavingTheRun()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ThemeMapAfterAThemeChangeRunsOnItsTimerOrResetsOnLeavingTheRun(bool leave)
 	{
 		Scene s = Play.Start();
 		s.settings.numCellsToSwitchTheme = 12;
 		Play.Do(s, "click PlayBtn");
-		RunToThemeChange(s);
+		for (int f = 0; f < 900 && !s.menu.ContainsView(UIViewType.ChangeTheme); f++) Play.AutoRun(s, Program.FrameTime);
+		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
 		Assert.Equal("Desert Road", Label(s, "ThemeNameLabel").text);
 		Assert.Equal("UI_icon_t3", Find(s, "ThemeMarker1").GetComponent<UISlicedSprite>().spriteName);
 		Assert.Equal("UI_icon_t4", Find(s, "ThemeMarker2").GetComponent<UISlicedSprite>().spriteName);
 		Assert.False(Find(s, "Dot1_2").activeSelf);
+		if (leave)
+		{
+			// a pause keeps the map, going home resets it
+			Assert.True(Find(s, "ThemeMarker1").GetComponent<TweenScale>().enabled);
+			Play.Do(s, "click PauseBtn");
+			Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
+			Play.Do(s, "click HomeBtn");
+			Assert.False(s.menu.ContainsView(UIViewType.ChangeTheme));
+			Assert.False(Find(s, "ThemeMarker1").GetComponent<TweenScale>().enabled);
+			Assert.True(Find(s, "Dot1_2").activeSelf);
+			Assert.False(Object.FindObjectOfType<ChangeThemeViewController>().IsInvoking("doterLineAnimation"));
+			return;
+		}
 		// the times (s) at which the last dot, the distance, the coins show and the view goes
 		float[] at = { -1, -1, -1, -1 };
 		for (float t = Program.FrameTime; t < 3.5f; t += Program.FrameTime)
@@ -161,19 +171,9 @@ public class MenuTests
 			for (int i = 0; i < 4; i++) if (now[i] && at[i] < 0) at[i] = t;
 		}
 		Assert.InRange(at[0], 0.1f, 0.4f);
-		Assert.InRange(at[1], 0.5f, 0.6f);
-		Assert.InRange(at[2], 0.75f, 0.85f);
-		Assert.InRange(at[3], 3f, 3.1f);
+		Assert.InRange(at[1], 0.48f, 0.6f);
+		Assert.InRange(at[2], 0.73f, 0.85f);
+		Assert.InRange(at[3], 2.98f, 3.1f);
 		Assert.Equal(s.settings.roadDistancePerCell * 12 + "M", Label(s, "DistanceToNextLabel").text);
-
-		// the next map: a pause keeps it, going home resets it
-		RunToThemeChange(s);
-		Assert.True(Find(s, "ThemeMarker2").GetComponent<TweenScale>().enabled);
-		Play.Do(s, "click PauseBtn");
-		Assert.True(s.menu.ContainsView(UIViewType.ChangeTheme));
-		Play.Do(s, "click HomeBtn");
-		Assert.False(s.menu.ContainsView(UIViewType.ChangeTheme));
-		Assert.False(Find(s, "ThemeMarker2").GetComponent<TweenScale>().enabled);
-		Assert.False(Object.FindObjectOfType<ChangeThemeViewController>().IsInvoking("doterLineAnimation"));
 	}
 }

@@ -13,6 +13,7 @@ public static class Play
 	{
 		Application.persistentDataPath = saveFolder ?? Directory.CreateTempSubdirectory("game-").FullName;
 		Muneris.Muneris.ResetForTests();
+		PlayGameServices.ResetForTests();
 		return Program.Start();
 	}
 
