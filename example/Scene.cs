@@ -544,5 +544,7 @@ public class Scene
 				f.SetValue(null, d);
 			}
 		}
+		// read once per process from the save: read it again from this scene's save folder
+		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
 	}
 }

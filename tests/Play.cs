@@ -12,6 +12,8 @@ public static class Play
 	public static Scene Start(string saveFolder = null)
 	{
 		Application.persistentDataPath = saveFolder ?? Directory.CreateTempSubdirectory("game-").FullName;
+		// the road tutorial progress is read once per process: each start takes its own save's
+		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
 		Muneris.Muneris.ResetForTests();
 		PlayGameServices.ResetForTests();
 		return Program.Start();
@@ -48,7 +50,7 @@ public static class Play
 				{
 					Input.PressKey(TurnKey(p.currentDirection, cell));
 				}
-				else if (p.cellProgress > 0.25f && p.cellProgress < 0.45f)
+				else if (p.cellProgress > 0.12f && p.cellProgress < 0.28f)
 				{
 					if (cell.type == RoadCell.cellType.I_Tile_Jump || cell.type == RoadCell.cellType.I_Tile_Broken) Input.PressKey(KeyCode.UpArrow);
 					if (cell.type == RoadCell.cellType.I_Tile_Duck || cell.type == RoadCell.cellType.I_Tile_JumpDuck) Input.PressKey(KeyCode.DownArrow);

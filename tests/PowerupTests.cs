@@ -1,0 +1,85 @@
+using UnityEngine;
+using Xunit;
+using R = PlayerController.playerCollisionResult;
+
+public class PowerupTests
+{
+	[Fact]
+	public void ABoostPickupFliesTheRunnerOverTheRoadForItsLevelsDistanceThenLandsItInvisible()
+	{
+		Scene s = Play.Start();
+		PlayerData.powerupBoost = 2;
+		Play.Do(s, "click PlayBtn", "wait 0.5");
+		int start = s.player.distanceTravelled;
+		PowerupsController.GetInstance().powerupCollected(PowerupsController.PowerupType.Boost, s.player.transform.position, 0);
+		Assert.True(s.game.puBoost.activeSelf);
+		float top = 0;
+		bool turned = false;
+		Play.Until(() => {
+			top = Mathf.Max(top, s.player.transform.position.y - s.player.currentCell.position.y);
+			turned |= s.player.currentDirection != RoadCell.cellDirection.north;
+			return !s.player.isBoosting;
+		});
+		// over the first turn and the jump and duck cells behind it, without a key
+		Assert.Equal(GameController.gameState.playing, s.game.currentGameState);
+		Assert.True(turned);
+		Assert.InRange(s.player.distanceTravelled - start, 250, 255);
+		Assert.Equal(0.8f + s.settings.flightHeight, top, 1);
+		Assert.True(s.player.isInvisible);
+		Assert.False(s.game.puBoost.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(0, 0, 0)]
+	[InlineData(1, 150, 100)]
+	[InlineData(2, 250, 250)]
+	[InlineData(3, 350, 250)]
+	[InlineData(4, 450, 450)]
+	[InlineData(5, 600, 450)]
+	public void PowerupsLastTheDistanceOfTheRunsLevel(int level, int boostAndInvisibility, int magnet)
+	{
+		GameController.PowerupBoost = GameController.PowerupInvisibility = GameController.PowerupMagnet = level;
+		Assert.Equal(boostAndInvisibility, StorePowerup.GetBoostDistance());
+		Assert.Equal(boostAndInvisibility, StorePowerup.GetInvisibilityDistance());
+		Assert.Equal(magnet, StorePowerup.GetMagnetDuration());
+	}
+
+	[Theory]
+	[InlineData(R.noDuck, "helm", true)]
+	[InlineData(R.noDuck, "shield", false)]
+	[InlineData(R.noJumpObstacle, "shield", true)]
+	[InlineData(R.noJumpObstacle, "helm", false)]
+	[InlineData(R.hitBomb, "shield", true)]
+	[InlineData(R.hitBomb, "boots", true)]
+	[InlineData(R.noJumpGap, "boots", true)]
+	[InlineData(R.noJumpGapAlmost, "boots", true)]
+	[InlineData(R.noLean, "boots", true)]
+	[InlineData(R.noJumpGap, "shield", false)]
+	[InlineData(R.caughtByMonster, "boots", false)]
+	public void GearTakesOnlyTheDeathsItGuardsAgainst(R death, string gear, bool absorbed)
+	{
+		Scene s = Play.Start();
+		Play.Do(s, "click PlayBtn");
+		s.game.HealthHelm = gear == "helm" ? 2 : -1;
+		s.game.HealthShield = gear == "shield" ? 2 : -1;
+		s.game.HealthBoots = gear == "boots" ? 2 : -1;
+		s.player.killPlayer(death);
+		Assert.Equal(absorbed ? PlayerController.playerAction.running : PlayerController.playerAction.dying, s.player.currentAction);
+		Assert.Equal(absorbed ? 1 : 2, gear == "helm" ? s.game.HealthHelm : gear == "shield" ? s.game.HealthShield : s.game.HealthBoots);
+	}
+
+	[Fact]
+	public void AShieldAtItsLastHealthPointTakesTheHitAndComesOff()
+	{
+		Scene s = Play.Start();
+		PlayerData.utilsShield = 1;
+		Play.Do(s, "click PlayBtn");
+		GameObject shield = s.player.parent_shield.GetChild(0).gameObject;
+		Assert.Equal(1, s.game.HealthShield);
+		Assert.True(shield.activeSelf);
+		s.player.killPlayer(R.noJumpObstacle);
+		Assert.Equal(PlayerController.playerAction.running, s.player.currentAction);
+		Assert.Equal(0, s.game.HealthShield);
+		Assert.False(shield.activeSelf);
+	}
+}
