@@ -29,6 +29,18 @@ public static class Program
 		string seed = Environment.GetEnvironmentVariable("GAME_SEED");
 		UnityEngine.Random.seed = seed != null ? int.Parse(seed) : 1;
 		Scene scene = Scene.Build();
+		if (!printing) Follow();
+		FrameLoop.Step(FrameTime);
+		FrameLoop.Step(FrameTime);
+		return scene;
+	}
+
+	static bool printing;
+
+	// What a player would see change is printed (once per process, tests start many times).
+	static void Follow()
+	{
+		printing = true;
 		GameController.OnGameStateChanged += (from, to) => Scene.Print("STATE " + from + " -> " + to);
 		// views put on and taken off the stack (loading, popups, not enough coins)
 		MenuController.OnViewAdded += v => Scene.Print("VIEW + " + v);
@@ -44,9 +56,6 @@ public static class Program
 			shown[type] = text;
 			Scene.Print("HUD " + type + " = " + text);
 		};
-		FrameLoop.Step(FrameTime);
-		FrameLoop.Step(FrameTime);
-		return scene;
 	}
 
 	// Runs one command; false ends the run.

@@ -9,8 +9,12 @@ public class PowerupTests
 	{
 		Scene s = Play.Start();
 		PlayerData.powerupBoost = 2;
-		Play.Do(s, "click PlayBtn", "wait 0.5");
+		// no road tutorial: coins from the fifth cell on, some of them gone by when the boost comes
+		RoadTutorialController.LatestTutorialTriggered = RoadTutorialController.LastTutorialIndex;
+		Play.Do(s, "click PlayBtn");
+		Play.AutoRun(s, 7);
 		int start = s.player.distanceTravelled;
+		System.Console.Error.WriteLine("DBG handlers=" + (CoinsController.CoinControllerEvent == null ? 0 : CoinsController.CoinControllerEvent.GetInvocationList().Length) + " state=" + s.game.currentGameState + " dist=" + start + " cells=" + s.road.roadCells.Count + " first=" + s.road.roadCells[0].name);
 		PowerupsController.GetInstance().powerupCollected(PowerupsController.PowerupType.Boost, s.player.transform.position, 0);
 		Assert.True(s.game.puBoost.activeSelf);
 		float top = 0;
@@ -20,7 +24,7 @@ public class PowerupTests
 			turned |= s.player.currentDirection != RoadCell.cellDirection.north;
 			return !s.player.isBoosting;
 		});
-		// over the first turn and the jump and duck cells behind it, without a key
+		// over the turns and obstacles ahead, without a key
 		Assert.Equal(GameController.gameState.playing, s.game.currentGameState);
 		Assert.True(turned);
 		Assert.InRange(s.player.distanceTravelled - start, 250, 255);
