@@ -325,7 +325,7 @@ public class RoadController : MonoBehaviour {
 		// coins listen for boosts and magnet ends from Start on; the ones going away stop listening
 		if (cell.coinObject != null) {
 			foreach (CoinController coin in cell.coinObject.GetComponentsInChildren<CoinController>(true)) {
-				// X
+				CoinsController.CoinControllerEvent -= coin.CoinControllerEvent;
 			}
 		}
 		RoadCell o;

@@ -9,19 +9,18 @@ public class PowerupTests
 	{
 		Scene s = Play.Start();
 		PlayerData.powerupBoost = 2;
-		// no road tutorial: coins from the fifth cell on, some of them gone by when the boost comes
-		RoadTutorialController.LatestTutorialTriggered = RoadTutorialController.LastTutorialIndex;
 		Play.Do(s, "click PlayBtn");
-		Play.AutoRun(s, 7);
+		// past the road tutorial and the first cells with coins, gone by when the boost comes
+		Play.AutoRun(s, 14);
 		int start = s.player.distanceTravelled;
-		System.Console.Error.WriteLine("DBG handlers=" + (CoinsController.CoinControllerEvent == null ? 0 : CoinsController.CoinControllerEvent.GetInvocationList().Length) + " state=" + s.game.currentGameState + " dist=" + start + " cells=" + s.road.roadCells.Count + " first=" + s.road.roadCells[0].name);
 		PowerupsController.GetInstance().powerupCollected(PowerupsController.PowerupType.Boost, s.player.transform.position, 0);
 		Assert.True(s.game.puBoost.activeSelf);
 		float top = 0;
 		bool turned = false;
+		RoadCell.cellDirection heading = s.player.currentDirection;
 		Play.Until(() => {
 			top = Mathf.Max(top, s.player.transform.position.y - s.player.currentCell.position.y);
-			turned |= s.player.currentDirection != RoadCell.cellDirection.north;
+			turned |= s.player.currentDirection != heading;
 			return !s.player.isBoosting;
 		});
 		// over the turns and obstacles ahead, without a key
