@@ -110,6 +110,8 @@ public static class Program
 			break;
 		case "gui":
 			GUI.Press(line.Trim().Substring(4));
+			// the labels are drawn before the button acts: the next frame shows its effect
+			FrameLoop.Step(FrameTime);
 			FrameLoop.Step(FrameTime);
 			Scene.Print("GUI " + string.Join(" | ", GUI.lastLabels));
 			break;
