@@ -105,6 +105,22 @@ public static class Program
 			Scene.Print("DIALOG " + scene.menu.ui_YESCANCEL.uiLabel_YesCancel_desc.text + " [YesBtn] [CancelBtn]");
 			FrameLoop.Step(FrameTime);
 			break;
+		case "swipe":
+			// a finger put down mid-screen, then moved 100 pixels that way over the next frame
+			Vector2 from = new Vector2(Screen.width / 2, Screen.height / 2);
+			Vector2 by = w[1] == "Left" ? new Vector2(-100, 0) : w[1] == "Right" ? new Vector2(100, 0)
+				: w[1] == "Up" ? new Vector2(0, 100) : new Vector2(0, -100);
+			Touch touch = new Touch();
+			touch.fingerId = 1;
+			touch.position = from;
+			touch.phase = TouchPhase.Began;
+			Input.SetTouches(touch);
+			FrameLoop.Step(FrameTime);
+			touch.position = from + by;
+			touch.phase = TouchPhase.Moved;
+			Input.SetTouches(touch);
+			FrameLoop.Step(FrameTime);
+			break;
 		case "tilt":
 			Input.SetAcceleration(new Vector3(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), 0, 0));
 			break;

@@ -27,6 +27,31 @@ public class RunTests
 	}
 
 	[Fact]
+	public void SwipesTurnTheRunnerAndWithButtonControlOnlyTheOnScreenButtonsDo()
+	{
+		// the first turn of the seeded road is a right turn at 2 s
+		Scene s = Play.Start();
+		Play.Do(s, "click PlayBtn", "wait 2", "swipe Right", "wait 1");
+		Assert.Equal(D.east, s.player.currentDirection);
+
+		GameCharSceneInfo info = GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo();
+		info.gameControlType = GameControlType.Button;
+		try
+		{
+			s = Play.Start();
+			Play.Do(s, "click PlayBtn", "wait 2", "key Right", "swipe Right", "wait 1");
+			Assert.Equal(R.noTurn, s.player.deathReason);
+			s = Play.Start();
+			Play.Do(s, "click PlayBtn", "wait 2", "press BtnRight", "wait 1");
+			Assert.Equal(D.east, s.player.currentDirection);
+		}
+		finally
+		{
+			info.gameControlType = GameControlType.TouchSwipe;
+		}
+	}
+
+	[Fact]
 	public void ATurnPressedACellEarlyIsKeptAndAnInvalidOneStumblesIntoTheChaser()
 	{
 		Scene s = Play.Start();
