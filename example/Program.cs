@@ -45,6 +45,8 @@ public static class Program
 		// views put on and taken off the stack (loading, popups, not enough coins)
 		MenuController.OnViewAdded += v => Scene.Print("VIEW + " + v);
 		MenuController.OnViewRemoved += v => Scene.Print("VIEW - " + v);
+		// the road-tutorial hints (the scene shows them on the road)
+		RoadTutorialController.OnRoadTutorialTriggered += (index, direction) => Scene.Print("HINT " + index + " " + direction);
 		// the Facebook leaderboard as it comes back (the game has no view of it)
 		FBLeaderboardController.OnScoresGet += list => Scene.Print("FB SCORES " + string.Join(", ", list.ConvertAll(i => i.name + " " + i.score)));
 		// floats are shown whole, and a line only when what it shows changes
