@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-		readonly Task task;
 		byte[] _bytes = new byte[0];
 		string _error;
 		Texture2D _texture;
@@ -28,13 +27,11 @@ namespace UnityEngine
 			if (!Uri.TryCreate(url, UriKind.Absolute, out u) || !u.IsLoopback)
 			{
 				_error = "Could not resolve host: " + (u != null ? u.Host : url);
-				task = Task.CompletedTask;
 				return;
 			}
-			task = Task.Run(() => Fetch(postData, headers));
 			// The host runs frames faster than real time: a request to this machine (the local
 			// event server) is finished here, within its frame, as it would be on a device.
-			task.Wait();
+			Task.Run(() => Fetch(postData, headers)).Wait();
 		}
 
 		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
@@ -56,11 +53,12 @@ namespace UnityEngine
 			catch (Exception e) { _error = e.InnerException != null ? e.InnerException.Message : e.Message; }
 		}
 
-		public bool isDone => task.IsCompleted;
-		public float progress => isDone ? 1f : 0f;
-		public string error => isDone ? _error : null;
-		public byte[] bytes => isDone ? _bytes : new byte[0];
-		public string text => isDone ? Encoding.UTF8.GetString(_bytes) : "";
+		// every request is over by the end of its constructor
+		public bool isDone => true;
+		public float progress => 1f;
+		public string error => _error;
+		public byte[] bytes => _bytes;
+		public string text => Encoding.UTF8.GetString(_bytes);
 		public Texture2D texture
 		{
 			get
