@@ -55,7 +55,6 @@ namespace UnityEngine
 
 		// every request is over by the end of its constructor
 		public bool isDone => true;
-		public float progress => 1f;
 		public string error => _error;
 		public byte[] bytes => _bytes;
 		public string text => Encoding.UTF8.GetString(_bytes);
