@@ -25,7 +25,7 @@ public class Scene
 		return go;
 	}
 
-	static T Add<T>(GameObject go) where T : Component
+	public static T Add<T>(GameObject go) where T : Component
 	{
 		return go.AddComponent<T>();
 	}
@@ -38,7 +38,7 @@ public class Scene
 		return go;
 	}
 
-	static UILabel Label(string name, GameObject parent, string text = "")
+	public static UILabel Label(string name, GameObject parent, string text = "")
 	{
 		UILabel l = Add<UILabel>(Obj(name, parent));
 		l.text = text;
@@ -59,7 +59,7 @@ public class Scene
 		return l;
 	}
 
-	static GameObject Button(string name, GameObject parent, params Type[] components)
+	public static GameObject Button(string name, GameObject parent, params Type[] components)
 	{
 		GameObject go = Obj(name, parent);
 		Add<AudioSource>(go);
@@ -67,14 +67,14 @@ public class Scene
 		return go;
 	}
 
-	static GameObject GuiButton(string name, GameObject parent, GuiEvents.GuiEventType type)
+	public static GameObject GuiButton(string name, GameObject parent, GuiEvents.GuiEventType type)
 	{
 		GameObject go = Button(name, parent);
 		Add<GuiEvents>(go).guiEventType = type;
 		return go;
 	}
 
-	static GameObject View(UIViewType type, GameObject parent)
+	public static GameObject View(UIViewType type, GameObject parent)
 	{
 		GameObject go = Obj(type + "View", parent);
 		Add<UIViewComponent>(go).viewType = type;

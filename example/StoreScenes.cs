@@ -2,41 +2,13 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Scene;
 
 public static class StoreScenes
 {
-	static T Add<T>(GameObject go) where T : Component
-	{
-		return go.AddComponent<T>();
-	}
-
-	static GameObject Obj(string name, GameObject parent)
-	{
-		return Scene.Obj(name, parent);
-	}
-
-	static UILabel Label(string name, GameObject parent)
-	{
-		return Add<UILabel>(Obj(name, parent));
-	}
-
-	static GameObject Button(string name, GameObject parent)
-	{
-		GameObject go = Obj(name, parent);
-		Add<AudioSource>(go);
-		return go;
-	}
-
-	static GameObject View(UIViewType type, GameObject parent)
-	{
-		GameObject go = Obj(type + "View", parent);
-		Add<UIViewComponent>(go).viewType = type;
-		return go;
-	}
-
 	static void Back(GameObject parent, string name)
 	{
-		Add<GuiEvents>(Button(name, parent)).guiEventType = GuiEvents.GuiEventType.Back;
+		GuiButton(name, parent, GuiEvents.GuiEventType.Back);
 	}
 
 	public static void Build(GameObject ui, MenuController menu, Camera uiCamera, GameController game, CameraController cameraController)

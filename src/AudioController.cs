@@ -14,7 +14,5 @@ public class AudioController : MonoBehaviour {
 
 	void Awake(){
 		_instance = this;
-		if (uiAudio == null) uiAudio = GetComponent<AudioSource>();
-		if (uiAudio == null) uiAudio = gameObject.AddComponent<AudioSource>();
 	}
 }

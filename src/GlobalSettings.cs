@@ -76,9 +76,6 @@ public class GlobalSettings : MonoBehaviour {
 	public static GlobalSettings GetInstance() {
 		if (_instance == null) {
 			_instance = (GlobalSettings)FindObjectOfType(typeof(GlobalSettings));
-			if (_instance == null) {
-				_instance = new GameObject("GlobalSettings").AddComponent<GlobalSettings>();
-			}
 		}
 		return _instance;
 	}

@@ -168,10 +168,6 @@ public static class PlayerData {
 		return load("mission_" + mission, false);
 	}
 
-	public static void setMission(MissionsController.MissionList mission, bool done){
-		save("mission_" + mission, done);
-	}
-
 	public static bool lastTimeHaveSentAchievement {
 		get { return load("lastTimeHaveSentAchievement", false); }
 		set { save("lastTimeHaveSentAchievement", value); }

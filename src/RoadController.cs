@@ -78,9 +78,6 @@ public class RoadController : MonoBehaviour {
 
 	void Awake() {
 		_instance = this;
-		if (roadThemes == null || roadThemes.Length == 0) {
-			roadThemes = new RoadTheme[] { new RoadTheme() };
-		}
 		for (int i = 0; i < roadThemes.Length; i++) {
 			roadThemes[i].themeIndex = i;
 		}

@@ -16,7 +16,7 @@ public sealed class TEA : iTEA
 		{
 			clsMd5 oMD5Key = new clsMd5();
 			
-			uint[] encK = FormatKey(Key.Length > 0 ? oMD5Key.Encrypt(Key) : Key);
+			uint[] encK = FormatKey(oMD5Key.Encrypt(Key));
 			// ASCII turns characters outside its range into '?', so they don't come back on
 			// decrypt.
 			byte[] encData = Encoding.ASCII.GetBytes(Data);
@@ -57,7 +57,7 @@ public sealed class TEA : iTEA
 		{
 			clsMd5 oMD5Key = new clsMd5();
 			
-			uint[] decK = FormatKey(Key.Length > 0 ? oMD5Key.Encrypt(Key) : Key);
+			uint[] decK = FormatKey(oMD5Key.Encrypt(Key));
 			int byteCount = 0;
 			// Ciphertext is hex from Encrypt.
 			byte[] decData = HexEncoding.GetBytes(Data, out byteCount);

@@ -2,12 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Shows MenuController properties on this object's UILabel and follows their changes. With a
-/// format the values fill {0}, {1}...; without one they are joined by spaces.
+/// Shows MenuController properties on this object's UILabel, joined by spaces, and follows their
+/// changes.
 /// </summary>
 public class UIPropertyLabel : MonoBehaviour {
 	public List<UIPropertyType> parameters = new List<UIPropertyType>();
-	public string format;
 	bool started;
 
 	void Awake(){
@@ -47,6 +46,6 @@ public class UIPropertyLabel : MonoBehaviour {
 			if (!mc.list_watch_properties.Exists(w => w.name == name)) return;
 			values[i] = mc.GetProperty(parameters[i]);
 		}
-		label.text = string.IsNullOrEmpty(format) ? string.Join(" ", values) : string.Format(format, values);
+		label.text = string.Join(" ", values);
 	}
 }

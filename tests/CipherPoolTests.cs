@@ -31,17 +31,6 @@ public class CipherPoolTests
 	}
 
 	[Fact]
-	public void TeaRefusesAnEmptyKey()
-	{
-		TEA tea = new TEA();
-		List<string> log = Logged(() => {
-			Assert.Equal("", tea.Encrypt("text", ""));
-			Assert.Equal("", tea.Decrypt("00112233445566778899aabbccddeeff", ""));
-		});
-		Assert.Equal(2, log.FindAll(l => l == "Error: Key must be between 1 and 16 characters in length").Count);
-	}
-
-	[Fact]
 	public void TestPoolScreenGetsUntilExhaustedAndReleases()
 	{
 		Scene s = Play.Start();

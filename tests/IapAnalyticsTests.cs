@@ -36,13 +36,6 @@ public class IapAnalyticsTests : IDisposable
 		return log.Exists(l => l.Contains(text));
 	}
 
-	static GameObject Find(Scene s, string name)
-	{
-		foreach (Transform t in s.root.GetComponentsInChildren<Transform>(true))
-			if (t.name == name) return t.gameObject;
-		return null;
-	}
-
 	[Fact]
 	public void ACoinPackClickShowsLoadingThenTheFailurePopupAndCreditsNothing()
 	{
@@ -51,9 +44,9 @@ public class IapAnalyticsTests : IDisposable
 		Play.Do(s, "click CoinsBtn", "wait 1");
 		Assert.Equal(UIViewType.IAP, s.menu.currentView);
 		for (int i = 1; i <= 5; i++)
-			Assert.Equal("$" + (i - 1) + ".99", Find(s, "Pack" + i + "BtnPrice").GetComponent<UILabel>().text);
-		Assert.Equal(101f, Find(s, "Pack1Btn").transform.localPosition.y);
-		Assert.Equal(-404f, Find(s, "FreeCoinsBtn").transform.localPosition.y);
+			Assert.Equal("$" + (i - 1) + ".99", MenuTests.Find(s, "Pack" + i + "BtnPrice").GetComponent<UILabel>().text);
+		Assert.Equal(101f, MenuTests.Find(s, "Pack1Btn").transform.localPosition.y);
+		Assert.Equal(-404f, MenuTests.Find(s, "FreeCoinsBtn").transform.localPosition.y);
 
 		log.Clear();
 		Play.Do(s, "click Pack2Btn");

@@ -5,7 +5,7 @@ using Xunit;
 public class MenuTests
 {
 	// the first object of that name in the scene, shown or hidden
-	static GameObject Find(Scene s, string name)
+	internal static GameObject Find(Scene s, string name)
 	{
 		foreach (Transform t in s.root.GetComponentsInChildren<Transform>(true))
 			if (t.name == name) return t.gameObject;

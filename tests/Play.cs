@@ -12,8 +12,6 @@ public static class Play
 	public static Scene Start(string saveFolder = null)
 	{
 		Application.persistentDataPath = saveFolder ?? Directory.CreateTempSubdirectory("game-").FullName;
-		// the road tutorial progress is read once per process: each start takes its own save's
-		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
 		Muneris.Muneris.ResetForTests();
 		PlayGameServices.ResetForTests();
 		return Program.Start();

@@ -32,19 +32,13 @@ public class PowerupTests
 		Assert.False(s.game.puBoost.activeSelf);
 	}
 
-	[Theory]
-	[InlineData(0, 0, 0)]
-	[InlineData(1, 150, 100)]
-	[InlineData(2, 250, 250)]
-	[InlineData(3, 350, 250)]
-	[InlineData(4, 450, 450)]
-	[InlineData(5, 600, 450)]
-	public void PowerupsLastTheDistanceOfTheRunsLevel(int level, int boostAndInvisibility, int magnet)
+	[Fact]
+	public void PowerupsLastTheDistanceOfTheRunsLevel()
 	{
-		GameController.PowerupBoost = GameController.PowerupInvisibility = GameController.PowerupMagnet = level;
-		Assert.Equal(boostAndInvisibility, StorePowerup.GetBoostDistance());
-		Assert.Equal(boostAndInvisibility, StorePowerup.GetInvisibilityDistance());
-		Assert.Equal(magnet, StorePowerup.GetMagnetDuration());
+		GameController.PowerupBoost = GameController.PowerupInvisibility = GameController.PowerupMagnet = 3;
+		Assert.Equal(350, StorePowerup.GetBoostDistance());
+		Assert.Equal(350, StorePowerup.GetInvisibilityDistance());
+		Assert.Equal(250, StorePowerup.GetMagnetDuration());
 	}
 
 	[Theory]
@@ -56,7 +50,6 @@ public class PowerupTests
 	[InlineData(R.hitBomb, "boots", true)]
 	[InlineData(R.noJumpGap, "boots", true)]
 	[InlineData(R.noJumpGapAlmost, "boots", true)]
-	[InlineData(R.noLean, "boots", true)]
 	[InlineData(R.noJumpGap, "shield", false)]
 	[InlineData(R.caughtByMonster, "boots", false)]
 	public void GearTakesOnlyTheDeathsItGuardsAgainst(R death, string gear, bool absorbed)

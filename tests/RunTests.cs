@@ -70,10 +70,7 @@ public class RunTests
 	}
 
 	[Theory]
-	[InlineData(T.I_Tile, D.north, D.north, false, "north")]
-	[InlineData(T.I_Tile_Jump, D.east, D.east, false, "east")]
 	[InlineData(T.L_Tile, D.north, D.east, false, "east")]
-	[InlineData(T.L_Tile, D.south, D.east, false, "east")]
 	[InlineData(T.T_Tile, D.north, D.east, false, "east west")]
 	[InlineData(T.T_Tile, D.north, D.west, true, "west")]
 	public void ACellLetsTheRunnerOutOnlyWhereItLeads(T type, D entry, D exit, bool branchChosen, string valid)

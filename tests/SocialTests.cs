@@ -87,7 +87,7 @@ public class SocialTests : IDisposable
 	public void GoogleButtonsSignInShowLeaderboardAndAchievementsAndARunIsSubmitted()
 	{
 		Scene s = Play.Start();
-		PlayerData.setMission(MissionsController.MissionList.Run500, true);
+		ES2.Save(true, LocalSaveConfig.GetSavePath("mission_Run500"), LocalSaveConfig.ES2Config);
 		// signed out, the achievements button does nothing; the leaderboard one signs in first
 		Play.Do(s, "click GoogleAchievement", "click GoogleLeaderBoard", "click GoogleAchievement");
 		RunToGameOver(s);

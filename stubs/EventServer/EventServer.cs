@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -23,7 +22,8 @@ public static class EventServerHost
 	static HttpListener listener;
 	static Dictionary<string, EventUser> users;
 	static string usersFile, eventsFile, baseURL;
-	static byte[] png;
+	// A blank light-grey 1x1 picture as PNG.
+	static readonly byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR42mO4e/cuAAUyApj98CkjAAAAAElFTkSuQmCC");
 
 	public static void Start(int port, string eventsPath = null)
 	{
@@ -31,7 +31,6 @@ public static class EventServerHost
 		usersFile = Path.Combine(Path.GetTempPath(), "eventserver-users-" + port + ".json");
 		users = File.Exists(usersFile) ? JsonSerializer.Deserialize<Dictionary<string, EventUser>>(File.ReadAllText(usersFile)) : new Dictionary<string, EventUser>();
 		baseURL = "http://127.0.0.1:" + port;
-		png = MakePNG(64, 32);
 		listener = new HttpListener();
 		listener.Prefixes.Add(baseURL + "/");
 		listener.Start();
@@ -154,44 +153,6 @@ public static class EventServerHost
 	static string RandomHex(int bytes)
 	{
 		return Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLower();
-	}
-
-	// A blank light-grey RGB picture as PNG.
-	static byte[] MakePNG(int w, int h)
-	{
-		var rows = new byte[(w * 3 + 1) * h];
-		for (int i = 0; i < rows.Length; i++) rows[i] = i % (w * 3 + 1) == 0 ? (byte)0 : (byte)0xDD;
-		var z = new MemoryStream();
-		using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) zs.Write(rows, 0, rows.Length);
-		var ms = new MemoryStream();
-		ms.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-		var ihdr = new byte[13];
-		BE(ihdr, 0, w); BE(ihdr, 4, h); ihdr[8] = 8; ihdr[9] = 2;
-		Chunk(ms, "IHDR", ihdr);
-		Chunk(ms, "IDAT", z.ToArray());
-		Chunk(ms, "IEND", new byte[0]);
-		return ms.ToArray();
-	}
-
-	static void Chunk(MemoryStream ms, string type, byte[] data)
-	{
-		var b = new byte[data.Length + 12];
-		BE(b, 0, data.Length);
-		Encoding.ASCII.GetBytes(type).CopyTo(b, 4);
-		data.CopyTo(b, 8);
-		uint c = 0xFFFFFFFF;
-		for (int i = 4; i < b.Length - 4; i++)
-		{
-			c ^= b[i];
-			for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-		}
-		BE(b, b.Length - 4, (int)~c);
-		ms.Write(b, 0, b.Length);
-	}
-
-	static void BE(byte[] b, int at, int v)
-	{
-		b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v;
 	}
 }
 

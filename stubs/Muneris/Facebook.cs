@@ -116,14 +116,12 @@ namespace Muneris.Facebook
 			yield break;
 		}
 
-		// {"data":[{"user":{"name","id"},"score":n,"application":{"namespace"}}]}, highest first.
+		// {"data":[{"user":{"name","id"},"score":n,"application":{"namespace"}}]}, in the order they are kept.
 		// The application carries only its namespace: the caller takes any nested "id"/"name" for the user's.
 		static Hashtable ScoresGraph()
 		{
-			List<Score> sorted = new List<Score>(scores);
-			sorted.Sort((a, b) => b.score.CompareTo(a.score));
 			ArrayList data = new ArrayList();
-			foreach (Score s in sorted)
+			foreach (Score s in scores)
 			{
 				Hashtable user = new Hashtable();
 				user["name"] = s.userName;

@@ -129,8 +129,6 @@ namespace Muneris.VirtualStore
 	{
 		// Package ids the store knows; the price of each comes from its place: $0.99, $1.99, ...
 		public static List<string> Catalog = new List<string> { "coins1", "coins2", "coins3", "coins4", "coins5" };
-		// What the coin packs hold, as the store is set up; any other package holds one of its own product.
-		static int[] coinPackAmounts = { 5000, 12000, 30000, 80000, 200000 };
 
 		static bool answerPaid;
 
@@ -145,9 +143,7 @@ namespace Muneris.VirtualStore
 			if (!Catalog.Contains(packageId))
 				Catalog.Add(packageId);
 			double price = Catalog.IndexOf(packageId) + 0.99;
-			int pack = Catalog.IndexOf(packageId);
-			if (pack < coinPackAmounts.Length)
-				return new ProductPackage(packageId, price, new ProductPackageBundle(new Product("coins"), coinPackAmounts[pack]));
+			// each package holds one of its own product
 			return new ProductPackage(packageId, price, new ProductPackageBundle(new Product(packageId), 1));
 		}
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public static float deltaTime, time, unscaledDeltaTime, realtimeSinceStartup;
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount;
 	}
 
@@ -24,39 +23,34 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
 	{
-		static HashSet<KeyCode> pending = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static HashSet<KeyCode> pending = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 		static Touch[] pendingTouches = new Touch[0], current = new Touch[0];
 		public static Vector3 acceleration;
 
-		// Host: the key goes down for the next frame only (held that frame, released the frame after).
+		// Host: the key goes down for the next frame only.
 		public static void PressKey(KeyCode key) => pending.Add(key);
 		// Host: touches seen during the next frame only.
 		public static void SetTouches(params Touch[] touches) => pendingTouches = touches;
 		public static void SetAcceleration(Vector3 value) => acceleration = value;
 
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-		public static bool GetKey(KeyCode key) => down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 		public static Touch[] touches => (Touch[])current.Clone();
 		public static int touchCount => current.Length;
-		public static Touch GetTouch(int index) => current[index];
 
 		internal static void NextFrame()
 		{
-			up = down; down = pending; pending = new HashSet<KeyCode>();
+			down = pending; pending = new HashSet<KeyCode>();
 			current = pendingTouches; pendingTouches = new Touch[0];
 		}
 		internal static void Reset()
 		{
-			pending.Clear(); down.Clear(); up.Clear();
+			pending.Clear(); down.Clear();
 			pendingTouches = current = new Touch[0];
 			acceleration = Vector3.zero;
 		}
@@ -84,7 +78,6 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static bool isEditor = false;
 		public static bool isPlaying = true;
 		public static bool quitRequested;
 		static string _persistentDataPath;
@@ -103,7 +96,6 @@ namespace UnityEngine
 			set { _persistentDataPath = value; if (value != null) Directory.CreateDirectory(value); }
 		}
 		public static void Quit() { Debug.Log("Application.Quit"); quitRequested = true; }
-		public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
 	}
 
 	public static class Debug
@@ -169,14 +161,7 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) => default(T);
-		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) => default(T);
-		public T Get<T>(string fieldName) => default(T);
-		public T GetStatic<T>(string fieldName) => default(T);
-		public void Set<T>(string fieldName, T val) { }
-		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject

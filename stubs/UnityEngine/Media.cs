@@ -82,8 +82,6 @@ namespace UnityEngine
 		}
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 		public bool isPlaying => states.Exists(s => s.enabled);
-		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-
 		public bool Play() => clip != null && Play(clip.name);
 		public bool Play(string animation) => Fade(animation, 0f) != null;
 		public void CrossFade(string animation) => Fade(animation, 0.3f);
@@ -204,16 +202,11 @@ namespace UnityEngine
 	{
 		public byte[] data;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		// Reads the size from a PNG header; other formats keep their bytes and the old size.
+		// Keeps the image's bytes.
 		public bool LoadImage(byte[] bytes)
 		{
 			if (bytes == null || bytes.Length == 0) return false;
 			data = bytes;
-			if (bytes.Length >= 24 && bytes[0] == 0x89 && bytes[1] == (byte)'P')
-			{
-				width = bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19];
-				height = bytes[20] << 24 | bytes[21] << 16 | bytes[22] << 8 | bytes[23];
-			}
 			return true;
 		}
 		public void Apply() { }
@@ -251,19 +244,16 @@ namespace UnityEngine
 		public Vector3 center, size = Vector3.one;
 	}
 
-	// Plays until stopped (or for its duration when not looping); Emit counts particles.
+	// Plays until stopped (or for its duration when not looping).
 	public class ParticleSystem : Component
 	{
 		public float emissionRate = 10f, duration = 5f;
 		public bool loop = true, playOnAwake = true;
-		public int particleCount;
 		bool playing, awoke;
 		float age;
 		public bool isPlaying => playing;
 		public void Play() { playing = true; age = 0f; }
 		public void Stop() => playing = false;
-		public void Clear() => particleCount = 0;
-		public void Emit(int count) => particleCount += count;
 		internal override void Tick(float dt)
 		{
 			if (!gameObject.activeInHierarchy) return;

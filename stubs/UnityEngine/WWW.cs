@@ -16,10 +16,7 @@ namespace UnityEngine
 		public readonly string url;
 		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
 
-		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url)
 		{
 			this.url = url;
 			// No network here but this machine: a request elsewhere fails at once, as on a device offline.
@@ -31,20 +28,14 @@ namespace UnityEngine
 			}
 			// The host runs frames faster than real time: a request to this machine (the local
 			// event server) is finished here, within its frame, as it would be on a device.
-			Task.Run(() => Fetch(postData, headers)).Wait();
+			Task.Run(Fetch).Wait();
 		}
 
-		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+		async Task Fetch()
 		{
 			try
 			{
-				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-				if (postData != null) request.Content = new ByteArrayContent(postData);
-				if (headers != null)
-					foreach (var h in headers)
-						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-				HttpResponseMessage response = await client.SendAsync(request);
+				HttpResponseMessage response = await client.GetAsync(url);
 				_bytes = await response.Content.ReadAsByteArrayAsync();
 				foreach (var h in response.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
 				foreach (var h in response.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
@@ -66,20 +57,13 @@ namespace UnityEngine
 				return _texture;
 			}
 		}
-		public static string EscapeURL(string s) => Uri.EscapeDataString(s);
 		public void Dispose() { }
 	}
 
 	public class WWWForm
 	{
-		readonly StringBuilder body = new StringBuilder();
 		public Dictionary<string, string> headers = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-		public void AddField(string fieldName, string value)
-		{
-			if (body.Length > 0) body.Append('&');
-			body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
-		}
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-		public byte[] data => Encoding.UTF8.GetBytes(body.ToString());
+		// no field is ever added: the body is empty
+		public byte[] data => new byte[0];
 	}
 }
