@@ -146,12 +146,14 @@ public static class Program
 	}
 
 	// The index-th active object of that name (0 is the first), as several clones share one name.
+	// As NGUI, it skips one whose collider is switched off.
 	static GameObject Find(string name, int index)
 	{
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
 		{
 			GameObject go = ((Transform)o).gameObject;
-			if (go.name == name && go.activeInHierarchy && index-- == 0) return go;
+			BoxCollider collider = go.GetComponent<BoxCollider>();
+			if (go.name == name && go.activeInHierarchy && (collider == null || collider.enabled) && index-- == 0) return go;
 		}
 		return null;
 	}

@@ -132,7 +132,8 @@ public class Scene
 
 		s.settings = Add<GlobalSettings>(Obj("GlobalSettings", root));
 		Add<InitController>(Obj("InitController", root));
-		Add<MunerisController>(Obj("MunerisController", root));
+		Add<MunerisController>(Obj("MunerisController", root)).showPromo = true;
+		Add<PPAController>(Obj("PPAController", root));
 		Add<PurchaseController>(Obj("PurchaseController", root)).purchaseAmount = new int[] { 1000, 3000, 7500, 20000, 50000 };
 		// the menu sounds the store and shop buttons look up by name
 		AudioContainer audioContainer = Add<AudioContainer>(Obj("AudioContainer", root));

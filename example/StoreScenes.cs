@@ -17,7 +17,7 @@ public static class StoreScenes
 		CharacterStore(ui, uiCamera, game, cameraController);
 		menu.iapBtn = Iap(ui);
 		View(UIViewType.StoreLoading, ui);
-		View(UIViewType.Referral, ui);
+		Back(View(UIViewType.Referral, ui), "ReferralBackBtn");
 		GameObject notEnoughCoins = View(UIViewType.NotEnoughCoins, ui);
 		Back(notEnoughCoins, "NotEnoughCoinsBackBtn");
 		IapButton(notEnoughCoins, "NotEnoughCoinsPackBtn", IAPBtn.IAPType.Pack1);

@@ -294,7 +294,8 @@ public class GameController : MonoBehaviour {
 	void playerEvent(PlayerController.playerEventType eventType, PlayerController player) {
 		switch (eventType) {
 		case PlayerController.playerEventType.newCell:
-			if (OnDistanceChanged != null) OnDistanceChanged(player.distanceTravelled);
+			// raised before the player counts the cell just entered
+			if (OnDistanceChanged != null) OnDistanceChanged(player.distanceTravelled + GlobalSettings.GetInstance().roadDistancePerCell);
 			addScore(GlobalSettings.GetInstance().roadDistancePerCell * currentMultiplier);
 			break;
 		case PlayerController.playerEventType.playerDied:
@@ -553,7 +554,8 @@ public class GameController : MonoBehaviour {
 			break;
 		case GuiEvents.GuiEventType.Back:
 			if (blockBackBtn) break;
-			if (MenuController.GetInstance().RemoveView(UIViewType.NotEnoughCoins) | MenuController.GetInstance().RemoveView(UIViewType.NotEnoughGems)) break;
+			if (MenuController.GetInstance().RemoveView(UIViewType.NotEnoughCoins) | MenuController.GetInstance().RemoveView(UIViewType.NotEnoughGems)
+				| MenuController.GetInstance().RemoveView(UIViewType.Referral)) break;
 			currentGameState = _stateBeforeMenu;
 			break;
 		case GuiEvents.GuiEventType.Continue:

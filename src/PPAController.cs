@@ -11,15 +11,15 @@ public class PPAController : MonoBehaviour {
 	public int[] gamesPlayedGoals = {1, 5, 10, 25};
 
 	void Awake(){
-		GameController.OnGameStateChanged += onGameStateChanged;
+		GameController.OnGameFinishedDistance += onGameFinished;
 	}
 
 	void OnDestroy(){
-		GameController.OnGameStateChanged -= onGameStateChanged;
+		GameController.OnGameFinishedDistance -= onGameFinished;
 	}
 
-	void onGameStateChanged(GameController.gameState oldState, GameController.gameState newState){
-		if (newState != GameController.gameState.gameOver) return;
+	// raised once the finished game is counted
+	void onGameFinished(int distance){
 		foreach (int goal in gamesPlayedGoals){
 			if (PlayerData.totalGames == goal && OnPPACompleted != null){
 				OnPPACompleted(goal.ToString());

@@ -166,12 +166,21 @@ public class IapAnalyticsTests : IDisposable
 	public void APromoIsReportedOnEveryPromoFrequencyThStoreEntry()
 	{
 		Scene s = Play.Start();
-		MunerisController.GetInstance().showPromo = true;
-		MunerisController.GetInstance().promoFrequency = 2;
-		Play.Do(s, "click StoreBtn", "click StoreBackBtn");
+		Play.Do(s, "click StoreBtn", "click StoreBackBtn", "click StoreBtn", "click StoreBackBtn");
 		Assert.False(Logged("Muneris AppEvent: promo"));
-		Play.Do(s, "click StoreBtn", "click StoreBackBtn", "click StoreBtn");
+		Play.Do(s, "click StoreBtn");
 		Assert.Single(log.FindAll(l => l.StartsWith("Muneris AppEvent: promo1")));
+	}
+
+	[Fact]
+	public void TheFirstGameOverReportsItsPayPerActionGoal()
+	{
+		Scene s = Play.Start();
+		Play.Do(s, "click PlayBtn");
+		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
+		Assert.False(Logged("PPA: "));
+		Play.Do(s, "click DeclineBtn");
+		Assert.True(Logged("Muneris AppEvent: PPA: 1"));
 	}
 
 	[Fact]

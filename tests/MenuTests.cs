@@ -51,7 +51,9 @@ public class MenuTests
 		Play.AutoRun(s, 6);
 		Assert.Equal(s.game.currentScore.ToString("D8"), Label(s, "ScoreLabel").text);
 		Assert.Equal(s.menu.GetProperty(UIPropertyType.int_Distance).ToString(), Label(s, "DistanceLabel").text);
-		Assert.NotEqual("0", Label(s, "DistanceLabel").text);
+		// the distance to the start of the runner's cell
+		int perCell = s.settings.roadDistancePerCell;
+		Assert.Equal((s.player.distanceTravelled / perCell * perCell).ToString(), Label(s, "DistanceLabel").text);
 
 		// at the continue prompt the "not enough coins" label (reverse) follows the owned coins
 		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);

@@ -94,7 +94,10 @@ public class StoreTests
 		Play.Do(s, "click InviteBtn");
 		Assert.Equal(UIViewType.Referral, s.menu.GetTopView());
 
-		Play.Do(s, "send MenuController c_removeView Referral", "click CharStoreBackBtn", "wait 1.5");
+		Play.Do(s, "click ReferralBackBtn");
+		Assert.Equal(UIViewType.None, s.menu.GetTopView());
+		Assert.Equal(GameController.gameState.characterStore, s.game.currentGameState);
+		Play.Do(s, "click CharStoreBackBtn", "wait 1.5");
 		Assert.Equal(GameController.gameState.title, s.game.currentGameState);
 		Assert.False(shop.root_UI.activeSelf);
 		Play.Do(s, "click CharStoreBtn", "wait 0.1");
