@@ -186,15 +186,9 @@ namespace UnityEngine
 		}
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var found = new List<GameObject>();
 			foreach (GameObject go in FrameLoop.objects)
-				if (go.tag == tag && go.activeInHierarchy) found.Add(go);
-			return found.ToArray();
+				if (go.tag == tag && go.activeInHierarchy) return go;
+			return null;
 		}
 
 		// Shortcuts -------------------------------------------------------------------------------
