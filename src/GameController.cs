@@ -277,18 +277,21 @@ public class GameController : MonoBehaviour {
 	void addCoins(int coins) {
 		currentCoins += coins;
 		_coinsToNextStarSegment += coins;
-		// Each filled star segment raises the level; the last requirement repeats.
-		int requirement = comboBonusRequirement[Mathf.Min(_starSegmentLevel + 1, comboBonusRequirement.Length - 1)];
-		if (_coinsToNextStarSegment >= requirement) {
+		// Each filled star segment raises the level.
+		if (_coinsToNextStarSegment >= nextStarRequirement()) {
 			_coinsToNextStarSegment = 0;
 			_starSegmentLevel++;
 			if (OnStarSegmentLevelChanged != null) OnStarSegmentLevelChanged(_starSegmentLevel);
-			if (OnComboBonusRequirementChanged != null)
-				OnComboBonusRequirementChanged(comboBonusRequirement[Mathf.Min(_starSegmentLevel + 1, comboBonusRequirement.Length - 1)]);
+			if (OnComboBonusRequirementChanged != null) OnComboBonusRequirementChanged(nextStarRequirement());
 		}
 		if (OnCoinsToNextStarSegmentChanged != null) OnCoinsToNextStarSegmentChanged(_coinsToNextStarSegment);
 		if (OnCoinsChanged != null) OnCoinsChanged(currentCoins);
 		addScore(coins * currentMultiplier * (1 + _starSegmentLevel));
+	}
+
+	// the coins that fill the next star segment; the last requirement repeats
+	int nextStarRequirement() {
+		return comboBonusRequirement[Mathf.Min(_starSegmentLevel + 1, comboBonusRequirement.Length - 1)];
 	}
 
 	void playerEvent(PlayerController.playerEventType eventType, PlayerController player) {

@@ -71,7 +71,7 @@ public class GlobalSettings : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The scene's settings object, or one with the defaults when the scene has none.
+	/// The scene's settings object.
 	/// </summary>
 	public static GlobalSettings GetInstance() {
 		if (_instance == null) {

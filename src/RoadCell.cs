@@ -167,16 +167,23 @@ public class RoadCell : MonoBehaviour {
 	/// </summary>
 	public static Quaternion GetMeshOrientation(cellDirection direction, cellType type, int subSet) {
 		float yaw = 90f * (int)direction;
+		if (isRightHand(type)) {
+			yaw += 180f;
+		}
+		return Quaternion.Euler(0f, yaw, 0f);
+	}
+
+	// the half-width lanes that keep the road on the right
+	private static bool isRightHand(cellType type) {
 		switch (type) {
 		case cellType.I_Tile_Half_R:
 		case cellType.I_Tile_Half_Front_R:
 		case cellType.I_Tile_Half_Rear_R:
 		case cellType.I_Tile_Half_Both_R:
 		case cellType.I_Tile_Half_Wide_R:
-			yaw += 180f;
-			break;
+			return true;
 		}
-		return Quaternion.Euler(0f, yaw, 0f);
+		return false;
 	}
 
 	public static cellDirection Turn(cellDirection d, int quarters) {
@@ -269,10 +276,7 @@ public class RoadCell : MonoBehaviour {
 		if (air || !over(last, cur, from, to)) {
 			return PlayerController.playerCollisionResult.none;
 		}
-		bool roadOnLeft = type == cellType.I_Tile_Half_L || type == cellType.I_Tile_Half_Front_L
-			|| type == cellType.I_Tile_Half_Rear_L || type == cellType.I_Tile_Half_Both_L
-			|| type == cellType.I_Tile_Half_Wide_L;
-		float towardsHole = roadOnLeft ? lateral : -lateral;
+		float towardsHole = isRightHand(type) ? -lateral : lateral;
 		if (towardsHole > fallAt) {
 			return PlayerController.playerCollisionResult.noLean;
 		}

@@ -162,7 +162,7 @@ public class RoadController : MonoBehaviour {
 		}
 
 		RoadCell.cellType type = plan != null ? plan.type : RoadCell.cellType.I_Tile;
-		bool straightFree = isFree(x + dx(heading), z + dz(heading));
+		bool straightFree = isFree(x, z, heading);
 		if (plan == null && _created >= startCells) {
 			if (!straightFree || (_sinceTurn >= 3 && UnityEngine.Random.Range(0f, 1f) < turnChance)) {
 				type = UnityEngine.Random.Range(0f, 1f) < tChance && tFits(x, z, heading)
@@ -185,10 +185,10 @@ public class RoadController : MonoBehaviour {
 		} else if (type == RoadCell.cellType.L_Tile) {
 			// turns alternate so the road does not wind back onto itself
 			int sense = _lastTurn != 0 ? -_lastTurn : (UnityEngine.Random.Range(0, 2) == 0 ? 1 : -1);
-			if (!isFree(x + dx(RoadCell.Turn(heading, sense)), z + dz(RoadCell.Turn(heading, sense)))) {
+			if (!isFree(x, z, RoadCell.Turn(heading, sense))) {
 				sense = -sense;
 			}
-			if (isFree(x + dx(RoadCell.Turn(heading, sense)), z + dz(RoadCell.Turn(heading, sense)))) {
+			if (isFree(x, z, RoadCell.Turn(heading, sense))) {
 				exit = RoadCell.Turn(heading, sense);
 				_lastTurn = sense;
 			} else {
@@ -469,6 +469,11 @@ public class RoadController : MonoBehaviour {
 
 	private bool isFree(int x, int z) {
 		return !_occupied.ContainsKey(key(x, z));
+	}
+
+	// the cell next to (x, z) towards d
+	private bool isFree(int x, int z, RoadCell.cellDirection d) {
+		return isFree(x + dx(d), z + dz(d));
 	}
 
 	private static bool isObstacle(RoadCell.cellType t) {
