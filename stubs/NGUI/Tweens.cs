@@ -16,7 +16,6 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 	float mDirection = 1f;
 
-	public float factor { get { return mFactor; } }
 
 	public void Play(bool forward)
 	{

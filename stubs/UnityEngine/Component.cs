@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Transform transform => gameObjectValue == null ? null : gameObjectValue.transform;
 		public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
 		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
-		public bool CompareTag(string tag) => gameObjectValue.tag == tag;
 
 		public T GetComponent<T>() where T : Component => gameObjectValue.GetComponent<T>();
 		public Component GetComponent(Type type) => gameObjectValue.GetComponent(type);
@@ -24,7 +23,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, SendMessageOptions options) => gameObjectValue.SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObjectValue.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObjectValue.BroadcastMessage(methodName, parameter, options);
 
 		public AudioSource audio => GetComponent<AudioSource>();
 		public Animation animation => GetComponent<Animation>();

@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal bool wasActive;	// active state the components were last told about
 		Transform _transform;
 		public string tag = "Untagged";
-		public int layer;
 		internal bool keptOnLoad;	// marked by DontDestroyOnLoad
 		// Host: a prefab is never active in the scene; its clones are.
 		bool _isPrefab;
@@ -56,7 +55,6 @@ namespace UnityEngine
 			t.gameObject.activeSelfValue = state;
 			foreach (Transform c in t.children) SetAll(c, state);
 		}
-		public bool CompareTag(string tag) => this.tag == tag;
 
 		// Tells components about activation changes in this subtree (Awake, OnEnable, OnDisable).
 		internal void Refresh()
@@ -134,17 +132,6 @@ namespace UnityEngine
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		bool Broadcast(string methodName, object parameter)
-		{
-			bool any = Deliver(methodName, parameter);
-			foreach (Transform t in _transform.children.ToArray()) any |= t.gameObject.Broadcast(methodName, parameter);
-			return any;
 		}
 		bool Deliver(string methodName, object value)
 		{

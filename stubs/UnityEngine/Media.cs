@@ -139,9 +139,8 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	[Serializable]
@@ -149,7 +148,7 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time)); }
-		// Hermite interpolation between keys, clamped outside them.
+		// Hermite interpolation between keys (flat tangents), clamped outside them.
 		public float Evaluate(float time)
 		{
 			if (keys.Length == 0) return 0f;
@@ -158,8 +157,8 @@ namespace UnityEngine
 			{
 				Keyframe a = keys[i - 1], b = keys[i];
 				if (time > b.time) continue;
-				float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
-				return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+				float t = (time - a.time) / (b.time - a.time), t2 = t * t, t3 = t2 * t;
+				return (2 * t3 - 3 * t2 + 1) * a.value + (-2 * t3 + 3 * t2) * b.value;
 			}
 			return keys[keys.Length - 1].value;
 		}
@@ -209,7 +208,6 @@ namespace UnityEngine
 			data = bytes;
 			return true;
 		}
-		public void Apply() { }
 	}
 
 	public class Material : Object

@@ -60,7 +60,7 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
 		{
 			var go = new GameObject(src.name);
-			go.tag = src.tag; go.layer = src.layer; go.activeSelfValue = src.activeSelf; go.wasActive = false;
+			go.tag = src.tag; go.activeSelfValue = src.activeSelf; go.wasActive = false;
 			map[src] = go; map[src.transform] = go.transform;
 			go.transform.localPosition = src.transform.localPosition;
 			go.transform.localRotation = src.transform.localRotation;
