@@ -4,19 +4,11 @@ using S = GameController.gameState;
 
 public class ContinueTests
 {
-	// a new run that ends against the wall of the first turn, at the continue prompt
-	static Scene DieOnce()
-	{
-		Scene s = Play.Start();
-		Play.Do(s, "click PlayBtn");
-		Play.Until(() => s.game.currentGameState == S.askForContinue);
-		return s;
-	}
-
 	[Fact]
 	public void PayingCoinsContinuesTheRunFromTheCellPastTheDeathAtADoubledNextPrice()
 	{
-		Scene s = DieOnce();
+		Scene s = Play.Start();
+		Play.DieOnce(s);
 		RoadCell deathCell = s.player.currentCell;
 		Assert.Equal(500, s.game.getContinuePrice());
 		Play.Do(s, "click ContinueBtn");
@@ -38,7 +30,8 @@ public class ContinueTests
 	[InlineData(CurrencyType.Gem, 500, 499, false)]
 	public void TheContinueIsPaidFromItsOwnCurrencyOnlyWhenThereIsEnough(CurrencyType type, int coins, int gems, bool paid)
 	{
-		Scene s = DieOnce();
+		Scene s = Play.Start();
+		Play.DieOnce(s);
 		s.game.continueCurrencyType = type;
 		PlayerData.currency = coins;
 		PlayerData.gems = gems;
@@ -53,7 +46,8 @@ public class ContinueTests
 	[Fact]
 	public void AWrongAnswerClosesTheQuestionWithoutAContinue()
 	{
-		Scene s = DieOnce();
+		Scene s = Play.Start();
+		Play.DieOnce(s);
 		QuestionContinueController quiz = (QuestionContinueController)Object.FindObjectOfType(typeof(QuestionContinueController));
 		string right = quiz.multipleChoiceController.currentQuestion.answers[0];
 		Play.Do(s, "click QuestionBtn" + quiz.questionBtns.FindIndex(b => b.uiLabel_ans.text != right));

@@ -112,8 +112,7 @@ public class IapAnalyticsTests : IDisposable
 	{
 		Scene s = Play.Start();
 		PlayerData.currency = 10;
-		Play.Do(s, "click PlayBtn");
-		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
+		Play.DieOnce(s);
 		Play.Do(s, "click ContinueBtn", "wait 2");
 		Assert.True(Logged("Muneris VirtualStore: purchase coins1 not paid"));
 		return s;
@@ -150,8 +149,7 @@ public class IapAnalyticsTests : IDisposable
 		Assert.True(Logged("EtceteraAndroid alert:  | Double coins today"));
 		Assert.True(Logged("method OnTextMessageReceive"));
 
-		Play.Do(s, "click PlayBtn");
-		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
+		Play.DieOnce(s);
 		Play.Do(s, "click ContinueVideoBtn");
 		Assert.True(Logged("method OnTakeoverFail"));
 		Assert.Equal(GameController.gameState.askForContinue, s.game.currentGameState);
@@ -176,8 +174,7 @@ public class IapAnalyticsTests : IDisposable
 	public void TheFirstGameOverReportsItsPayPerActionGoal()
 	{
 		Scene s = Play.Start();
-		Play.Do(s, "click PlayBtn");
-		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
+		Play.DieOnce(s);
 		Assert.False(Logged("PPA: "));
 		Play.Do(s, "click DeclineBtn");
 		Assert.True(Logged("Muneris AppEvent: PPA: 1"));

@@ -22,6 +22,13 @@ public static class Play
 		foreach (string c in commands) Program.Run(scene, c);
 	}
 
+	// A new run that ends against the wall of the first turn, at the continue prompt.
+	public static void DieOnce(Scene scene)
+	{
+		Do(scene, "click PlayBtn");
+		Until(() => scene.game.currentGameState == GameController.gameState.askForContinue);
+	}
+
 	// Runs frames until the condition holds, or fails after the given game time.
 	public static void Until(Func<bool> condition, float seconds = 30f)
 	{

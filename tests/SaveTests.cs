@@ -11,8 +11,7 @@ public class SaveTests
 		string folder = Directory.CreateTempSubdirectory("save-").FullName;
 		Scene s = Play.Start(folder);
 		Assert.Equal(PlayerData.startingCoins, PlayerData.currency);	// no save yet: the defaults
-		Play.Do(s, "click PlayBtn");
-		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
+		Play.DieOnce(s);
 		Play.Do(s, "click DeclineBtn", "click GameOverHomeBtn", "wait 1", "click StoreBtn", "wait 1", "click PowerupBoost", "click StoreBackBtn", "wait 1");
 		int score = PlayerData.highestScore;
 		Assert.True(score > 0);

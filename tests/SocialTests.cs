@@ -26,8 +26,7 @@ public class SocialTests : IDisposable
 
 	static void RunToGameOver(Scene s)
 	{
-		Play.Do(s, "click PlayBtn");
-		Play.Until(() => s.game.currentGameState == GameController.gameState.askForContinue);
+		Play.DieOnce(s);
 		Play.Do(s, "click DeclineBtn");
 	}
 
