@@ -86,7 +86,7 @@ public class IapAnalyticsTests : IDisposable
 	{
 		Scene s = Play.Start();
 		int coins = PlayerData.currency;
-		VirtualStore.FeedProductMessage(new ProductMessage("Thanks!", new ProductPackageBundle(new Product("coins"), 1000)));
+		Muneris.Muneris.FeedMessage(new ProductMessage("Thanks!", new ProductPackageBundle(new Product("coins"), 1000)));
 		Assert.Equal(coins + 1000, PlayerData.currency);
 		Assert.Equal(coins + 1000, s.menu.GetProperty(UIPropertyType.int_OwnedCoins));
 	}

@@ -44,6 +44,11 @@ namespace Muneris.VirtualStore
 			Product = product;
 			Quantity = quantity;
 		}
+
+		public override string ToString()
+		{
+			return Product.ProductId + " x" + Quantity;
+		}
 	}
 
 	public class AppStoreInfo
@@ -71,10 +76,7 @@ namespace Muneris.VirtualStore
 
 		public override string ToString()
 		{
-			List<string> bundles = new List<string>();
-			foreach (ProductPackageBundle bundle in ProductPackageBundles)
-				bundles.Add(bundle.Product.ProductId + " x" + bundle.Quantity);
-			return "ProductPackage " + PackageId + " " + AppStoreInfo.LocalPriceWithCurrency + " [" + string.Join(", ", bundles.ToArray()) + "]";
+			return "ProductPackage " + PackageId + " " + AppStoreInfo.LocalPriceWithCurrency + " [" + string.Join(", ", ProductPackageBundles) + "]";
 		}
 	}
 
@@ -89,10 +91,7 @@ namespace Muneris.VirtualStore
 
 		public override string ToString()
 		{
-			List<string> bundles = new List<string>();
-			foreach (ProductPackageBundle bundle in ProductPackageBundles)
-				bundles.Add(bundle.Product.ProductId + " x" + bundle.Quantity);
-			return "ProductMessage \"" + Text + "\" [" + string.Join(", ", bundles.ToArray()) + "]";
+			return "ProductMessage \"" + Text + "\" [" + string.Join(", ", ProductPackageBundles) + "]";
 		}
 	}
 
@@ -168,11 +167,6 @@ namespace Muneris.VirtualStore
 		public static void FeedRestore(List<ProductPackage> packages)
 		{
 			Muneris.Answer<IPurchaseStatusCallback>(c => c.OnProductPackageRestore(new List<ProductPackage>(packages), null));
-		}
-
-		public static void FeedProductMessage(ProductMessage message)
-		{
-			Muneris.FeedMessage(message);
 		}
 	}
 }
