@@ -671,6 +671,7 @@ public class CharacterShopController : MonoBehaviour {
 	void activeTutor(int page) {
 		if (page >= characterStoreTutorData.Length) {
 			tutor_UI.SetActive(false);
+			tutor_Cam.enabled = false;
 			inTutorial = false;
 			PlayerData.isFirstTimeInCharStore = false;
 			

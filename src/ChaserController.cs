@@ -61,6 +61,10 @@ public class ChaserController : MonoBehaviour
         audio.volume = PlayerData.settingsSoundVolume;
     }
 
+    void OnDestroy() {
+        PlayerController.PlayerEvent -= playerEvent;
+    }
+
     void Update() {
         if (gameController != null
             && RoadController.GetInstance().initialized

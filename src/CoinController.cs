@@ -38,6 +38,11 @@ public class CoinController : MonoBehaviour
         PlayerController.PlayerEvent -= playerEvent;
     }
 
+    void OnDestroy()
+    {
+        CoinsController.CoinControllerEvent -= CoinControllerEvent;
+    }
+
     void Update()
     {
         if (renderer.isVisible)
@@ -123,9 +128,9 @@ public class CoinController : MonoBehaviour
                 Vector3 playerPosition;
                 float sqrMagnitude;
                 float collectDistanceMultiply = 0;
-                // Loop runs for i = 1, 2, 3, testing points 0, 0.5 and again 0.5 behind the
-                // runner's root; only the first branch is never reached.
-                for (int i = 1; i < 4; i++)
+                // Loop runs for i = 0, 1, 2, testing points 0.3 ahead of, at and 0.5 behind the
+                // runner's root.
+                for (int i = 0; i < 3; i++)
                 {
                     if (i == 0)
                     {
@@ -142,8 +147,7 @@ public class CoinController : MonoBehaviour
                     playerPosition = player.rootTransform.position - player.transform.forward * collectDistanceMultiply;
                     sqrMagnitude = Vector3.SqrMagnitude(transform.position - playerPosition);
 
-                    // Squared distance is compared against the unsquared attract distance here.
-                    if (player.magnetActive && sqrMagnitude < GlobalSettings.GetInstance().coinMagnetAttractDistance && !attracted)
+                    if (player.magnetActive && sqrMagnitude < GlobalSettings.GetInstance().coinMagnetAttractDistance * GlobalSettings.GetInstance().coinMagnetAttractDistance && !attracted)
                     {
                         attracted = true;
                         currentVelocity = 0;

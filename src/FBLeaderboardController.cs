@@ -191,8 +191,11 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
             List<string> permissions = new List<string>();
             permissions.Add("publish_actions");
 
-            if(MunerisController.GetInstance().enabled) Facebook.ExecuteApi("me/scores", table, permissions, HttpMethod.POST);
-            _pendingApi = "postScore";
+            if(MunerisController.GetInstance().enabled)
+            {
+                Facebook.ExecuteApi("me/scores", table, permissions, HttpMethod.POST);
+                _pendingApi = "postScore";
+            }
 
             return true;
         }
@@ -211,7 +214,12 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
 
     public void getScores()
     {
-        if(Facebook.IsLoggedIn())
+        // a post under way answers first: the scores are asked for once it is done
+        if(_pendingApi == "postScore")
+        {
+            _afterTokenFetchAction = AfterTokenFetchAction.GetScore;
+        }
+        else if(Facebook.IsLoggedIn())
         {
             _pendingApi = "getScore";
             LogController.Log("get scores");

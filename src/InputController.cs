@@ -66,7 +66,7 @@ public class InputController : MonoBehaviour {
 			Vector3 refPoint = Camera.main.WorldToScreenPoint(TLInvalid.position);
 			Vector3 size = Camera.main.WorldToScreenPoint(BRInvalid.position);
 
-			_invalidRect = new Rect(refPoint.x, refPoint.y, Mathf.Abs(refPoint.x - size.x), Mathf.Abs(refPoint.y - size.y));
+			_invalidRect = new Rect(refPoint.x, size.y, Mathf.Abs(refPoint.x - size.x), Mathf.Abs(refPoint.y - size.y));
 
 			Debug.Log ("invlaid rect: " + _invalidRect);
 		}

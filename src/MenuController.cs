@@ -155,34 +155,34 @@ public class MenuController : MonoBehaviour {
 
 		// Owned coins and gems also change the continue price and availability, but that is
 		// refreshed only while the continue prompt is showing.
-		PlayerData.OnCurrencyChanged += (obj) => {
+		PlayerData.OnCurrencyChanged += _onCurrencyChanged = (obj) => {
 			changeProperty(UIPropertyType.int_OwnedCoins,obj);
 			if (GameController.GetInstance().currentGameState == GameController.gameState.askForContinue){
 				updateContinueInfo();
 			}
 		};
-		PlayerData.OnGemChanged += (obj) => {
+		PlayerData.OnGemChanged += _onGemChanged = (obj) => {
 			changeProperty(UIPropertyType.int_OwnedGems,obj);
 			if (GameController.GetInstance().currentGameState == GameController.gameState.askForContinue){
 				updateContinueInfo();
 			}
 		};
-		PlayerData.OnUtilsAhead1000Changed += (obj) => {
+		PlayerData.OnUtilsAhead1000Changed += _onUtilsAhead1000Changed = (obj) => {
 			changeProperty(UIPropertyType.int_UtilsAhead1000,obj);
 		};
-		PlayerData.OnUtilsAhead2500Changed += (obj) => {
+		PlayerData.OnUtilsAhead2500Changed += _onUtilsAhead2500Changed = (obj) => {
 			changeProperty(UIPropertyType.int_UtilsAhead2500,obj);
 		};
-		PlayerData.OnUtilsResurrectChanged += (obj) => {
+		PlayerData.OnUtilsResurrectChanged += _onUtilsResurrectChanged = (obj) => {
 			changeProperty(UIPropertyType.int_UtilsResurrect,obj);
 		};
-		PlayerData.OnEnergyChanged += (obj) => {
+		PlayerData.OnEnergyChanged += _onEnergyChanged = (obj) => {
 			changeProperty(UIPropertyType.int_energy,obj);
 		};
-		GameController.OnStaminaChanged += (obj) => {
+		GameController.OnStaminaChanged += _onStaminaChanged = (obj) => {
 			changeProperty(UIPropertyType.float_CurrentStamina,obj);
 		};
-		GlobalSettings.StaminaPerGameChanged += (obj) => {
+		GlobalSettings.StaminaPerGameChanged += _onStaminaPerGameChanged = (obj) => {
 			changeProperty(UIPropertyType.float_TotalStamina, obj);
 		};
 	}
@@ -361,6 +361,10 @@ public class MenuController : MonoBehaviour {
 		changeProperty(UIPropertyType.float_CoinComboBonusRequirement, obj);
 	}
 	
+	// the anonymous handlers of addListeners, kept to be removed again
+	Action<int> _onCurrencyChanged, _onGemChanged, _onUtilsAhead1000Changed, _onUtilsAhead2500Changed, _onUtilsResurrectChanged, _onEnergyChanged;
+	Action<float> _onStaminaChanged, _onStaminaPerGameChanged;
+	
 	void removeListeners(){
 		GameController.OnComboBonusRequirementChanged -= HandleGameControllerOnComboBonusRequirementChanged;
 		GameController.OnCoinsToNextStarSegmentChanged -= HandleGameControllerOnCoinsToNextStarSegmentChanged;
@@ -381,6 +385,14 @@ public class MenuController : MonoBehaviour {
 		PurchaseController.OnPurchaseFinished -= onPurchaseFinished;
 		PurchaseController.OnPurchaseCancelled -= onPurchaseCancelled;
 		PurchaseController.OnPurchaseFailed -= onPurchaseFailed;
+		PlayerData.OnCurrencyChanged -= _onCurrencyChanged;
+		PlayerData.OnGemChanged -= _onGemChanged;
+		PlayerData.OnUtilsAhead1000Changed -= _onUtilsAhead1000Changed;
+		PlayerData.OnUtilsAhead2500Changed -= _onUtilsAhead2500Changed;
+		PlayerData.OnUtilsResurrectChanged -= _onUtilsResurrectChanged;
+		PlayerData.OnEnergyChanged -= _onEnergyChanged;
+		GameController.OnStaminaChanged -= _onStaminaChanged;
+		GlobalSettings.StaminaPerGameChanged -= _onStaminaPerGameChanged;
 	}
 	
 	/// <summary>

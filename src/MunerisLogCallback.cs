@@ -272,7 +272,7 @@ public class MunerisLogCallback : IAppEventCallback, IAppStateCallback, IAppVers
 			colorC = "999900";
 
 
-        Debug.Log(string.Format("color {0} method {1} params{2}", color, method.Name, parameters));
+        Debug.Log(string.Format("color {0} method {1} params{2}", color, method.Name, String.Join(", ", parameters)));
 
 		// Hashtables are written as JSON, other values through ToString, and nulls as the text
 		// "null".

@@ -326,6 +326,11 @@ public class PlayerController : MonoBehaviour {
 		}
 	}
 	
+	void	OnDestroy()
+	{
+		InputController.InputEvent -= InputEvent;
+	}
+	
 	void	OnDisable()
 	{
 		animation.enabled = false;
@@ -353,9 +358,8 @@ public class PlayerController : MonoBehaviour {
 		
 		// Init clipsRemainingIdle
 		_clipsRemainingIdle.Clear();
-		// The pool starts from index 1; clipsIdle[0] is the default idle and is only added to the
-		// pool after it has played.
-		for (int i = 1; i < clipsIdle.Count; ++i)
+		// The pool holds every idle clip, the default idle clipsIdle[0] too.
+		for (int i = 0; i < clipsIdle.Count; ++i)
 		{
 			_clipsRemainingIdle.Add(clipsIdle[i]);
 		}

@@ -24,7 +24,7 @@ public class PowerupController : MonoBehaviour {
 
 		// Listen for player events
 		PlayerController.PlayerEvent += playerEvent;
-		// Subscribed in Start; every instance adds a handler to the static events.
+		// Subscribed in Start; every instance adds a handler to the static events, removed in OnDestroy.
 		PlayerData.OnSoundVolumeChanged += onSoundVolumeChanged;
 
 		// Get reference to Powerups controller
@@ -32,6 +32,11 @@ public class PowerupController : MonoBehaviour {
 
 		audio.volume = PlayerData.settingsSoundVolume;
 
+	}
+
+	private void OnDestroy(){
+		PlayerController.PlayerEvent -= playerEvent;
+		PlayerData.OnSoundVolumeChanged -= onSoundVolumeChanged;
 	}
 
 	private void onSoundVolumeChanged(float v)
@@ -54,9 +59,7 @@ public class PowerupController : MonoBehaviour {
 				//bounce in air
 				if(transform.localPosition.y != GlobalSettings.GetInstance().flightHeight+0.33f)
 				{
-					// Lerps towards flightHeight + 1.13, while the skip check compares against +
-					// 0.33, so the lerp keeps running while boosting.
-					transform.localPosition = new Vector3( transform.localPosition.x, Mathf.Lerp(transform.localPosition.y, GlobalSettings.GetInstance().flightHeight+1.13f, Time.deltaTime * GlobalSettings.GetInstance()._coinFlightLerp ) , transform.localPosition.z );
+					transform.localPosition = new Vector3( transform.localPosition.x, Mathf.Lerp(transform.localPosition.y, GlobalSettings.GetInstance().flightHeight+0.33f, Time.deltaTime * GlobalSettings.GetInstance()._coinFlightLerp ) , transform.localPosition.z );
 				// Early return skips the return-to-ground branch for this frame.
 				return;
 				}
@@ -104,13 +107,9 @@ public class PowerupController : MonoBehaviour {
 	/*** INIT ***/
 	public void init(){
 		renderer.enabled = true;
-		// The resting position is captured only on the first init, so later placements reuse that
-		// first local position.
-		if(!inited)
-		{
-			_originalPos = transform.localPosition;
-			inited = true;
-		}
+		// The resting position is captured at each placement, which may be at another height.
+		_originalPos = transform.localPosition;
+		inited = true;
 
 		if (GlobalSettings.GetInstance().flightMode && GameController.GetInstance().playerController.isBoosting)
 		{

@@ -319,12 +319,6 @@ public class RoadController : MonoBehaviour {
 				powerups().resetPowerup(cell.powerupType);
 			}
 		}
-		// coins listen for boosts and magnet ends from Start on; the ones going away stop listening
-		if (cell.coinObject != null) {
-			foreach (CoinController coin in cell.coinObject.GetComponentsInChildren<CoinController>(true)) {
-				CoinsController.CoinControllerEvent -= coin.CoinControllerEvent;
-			}
-		}
 		RoadCell o;
 		if (_occupied.TryGetValue(key(cell.gridX, cell.gridZ), out o) && o == cell) {
 			_occupied.Remove(key(cell.gridX, cell.gridZ));

@@ -47,6 +47,13 @@ public class StaminaBar : MonoBehaviour
 		PowerupsController.PowerupEvent += powerupEvent;
 	}
 
+	void OnDestroy()
+	{
+		GameController.OnStaminaChanged -= HandleGameControllerOnStaminaChanged;
+		GameController.OnGameStateChanged -= HandleGameControllerOnGameStateChanged;
+		PowerupsController.PowerupEvent -= powerupEvent;
+	}
+
 	private void HandleGameControllerOnGameStateChanged( GameController.gameState arg1, GameController.gameState arg2 )
 	{
 		if (arg2 == GameController.gameState.playing) {

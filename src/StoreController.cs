@@ -44,11 +44,16 @@ public class StoreController : MonoBehaviour
         utilsGrid.repositionNow = true;
 
 
-        // These static subscriptions are never removed, so they outlive this object if it is
-        // destroyed.
+        // These static subscriptions are removed in OnDestroy.
         PurchaseController.OnUtilUpgraded += HandlePurchaseControllerOnUtilUpgraded;
         PurchaseController.OnPowerupUpgraded += HandlePurchaseControllerOnPowerupUpgraded;
 
+    }
+
+    void OnDestroy()
+    {
+        PurchaseController.OnUtilUpgraded -= HandlePurchaseControllerOnUtilUpgraded;
+        PurchaseController.OnPowerupUpgraded -= HandlePurchaseControllerOnPowerupUpgraded;
     }
 
     void HandlePurchaseControllerOnPowerupUpgraded(PowerupsController.PowerupType obj)

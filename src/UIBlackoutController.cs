@@ -5,6 +5,10 @@ public class UIBlackoutController : MonoBehaviour {
 	void Awake () {
 		GameController.OnGameStarted += onGameStarted;
 	}
+
+	void OnDestroy () {
+		GameController.OnGameStarted -= onGameStarted;
+	}
 	
 	/// <summary>
 	/// BlackOut is pushed when the game starts. onBlackOutFinished is named for a tween-finished

@@ -21,12 +21,11 @@ public class UILocalizeWithFont : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs once per key value: after a key has been applied, language changes do not retranslate
-    /// unless the key changes.
+    /// Runs once per key value and language: it retranslates when the key or the language changes.
     /// </summary>
     public void Localize()
     {
-		if (currentKey == key) {
+		if (currentKey == key && mLanguage == Localization.instance.currentLanguage) {
 			return;
 		}
         Localization loc = Localization.instance;
