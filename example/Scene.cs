@@ -253,7 +253,7 @@ public class Scene
 		Muneris.Facebook.Facebook.FeedScore("100000000000002", "Friend Ann", 150, Muneris.Facebook.Facebook.AppNamespace);
 		Muneris.Facebook.Facebook.FeedScore("100000000000003", "Friend Bob", 20, Muneris.Facebook.Facebook.AppNamespace);
 		Muneris.Facebook.Facebook.FeedScore("100000000000004", "Friend Cat", 99999, "othergame");
-		Add<FBLeaderboardController>(Obj("FBLeaderboard", root));
+		Add<FBLeaderboardController>(Obj("FBLeaderboard", null));
 		Add<GoogleGameController>(Obj("GoogleGame", root));
 		GameObject googleButtons = Obj("GoogleButtons", root);
 		foreach (GoogleGameBtnType t in Enum.GetValues(typeof(GoogleGameBtnType)))

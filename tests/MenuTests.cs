@@ -107,6 +107,35 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void ALocalizedLabelIsTranslatedAgainWhenTheLanguageChanges()
+	{
+		Scene s = Play.Start();
+		UILabel label = new GameObject("Label").AddComponent<UILabel>();
+		label.gameObject.AddComponent<UILocalizeWithFont>().key = "Purchase Failed";
+		Play.Do(s, "wait 0.1");
+		Localization.instance.languages = new[] { new TextAsset("Purchase Failed = Achat refusé") { name = "French" } };
+		Localization.instance.currentLanguage = "French";
+		Assert.Equal("Achat refusé", label.text);
+	}
+
+	[Fact]
+	public void ASceneLoadLeavesNoStaticEventCallingADestroyedObject()
+	{
+		Scene s = Play.Start();
+		Play.Do(s, "click PlayBtn");
+		Play.AutoRun(s, 15);
+		FrameLoop.LoadScene();
+		FrameLoop.Step(Program.FrameTime);
+		List<string> left = new List<string>();
+		foreach (System.Type t in typeof(GameController).Assembly.GetTypes())
+			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (f.GetValue(null) is System.Delegate d)
+					foreach (System.Delegate part in d.GetInvocationList())
+						if (part.Target is Object o && !o) left.Add(t.Name + "." + f.Name + " -> " + o.GetType().Name);
+		Assert.Empty(left);
+	}
+
+	[Fact]
 	public void ViewStackRules()
 	{
 		MenuController menu = Play.Start().menu;

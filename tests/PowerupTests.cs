@@ -41,6 +41,21 @@ public class PowerupTests
 		Assert.Equal(250, StorePowerup.GetMagnetDuration());
 	}
 
+	[Fact]
+	public void AMagnetPullsInACoinFromWithinItsAttractDistance()
+	{
+		Scene s = Play.Start();
+		Play.Do(s, "click PlayBtn", "wait 1");
+		PowerupsController.GetInstance().powerupCollected(PowerupsController.PowerupType.Magnet, s.player.transform.position, 0);
+		GameObject coin = new GameObject("Coin");
+		coin.AddComponent<MeshRenderer>();
+		coin.AddComponent<CoinController>();
+		coin.transform.position = s.player.transform.position - s.player.transform.forward * s.settings.coinMagnetAttractDistance * 0.6f;
+		int coins = s.game.currentCoins;
+		Play.Until(() => !coin.renderer.enabled, 2);
+		Assert.Equal(coins + 1, s.game.currentCoins);
+	}
+
 	[Theory]
 	[InlineData(R.noDuck, "helm", true)]
 	[InlineData(R.noDuck, "shield", false)]

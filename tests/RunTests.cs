@@ -34,6 +34,17 @@ public class RunTests
 		Play.Do(s, "click PlayBtn", "wait 2", "swipe Right", "wait 1");
 		Assert.Equal(D.east, s.player.currentDirection);
 
+		// swipes begun between the top-left and bottom-right markers (mid-screen here) are not tracked
+		s = Play.Start();
+		InputController input = InputController.GetInstance();
+		input.checkInvalidBounds = true;
+		input.TLInvalid = new GameObject("TL").transform;
+		input.TLInvalid.position = Camera.main.ScreenToWorldPoint(new Vector3(300, 300, 10));
+		input.BRInvalid = new GameObject("BR").transform;
+		input.BRInvalid.position = Camera.main.ScreenToWorldPoint(new Vector3(500, 200, 10));
+		Play.Do(s, "click PlayBtn", "wait 2", "swipe Right", "wait 1");
+		Assert.Equal(R.noTurn, s.player.deathReason);
+
 		GameCharSceneInfo info = GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo();
 		info.gameControlType = GameControlType.Button;
 		try

@@ -67,8 +67,10 @@ public class SocialTests : IDisposable
 			Assert.Equal(0, PlayerData.pendToPostHighestScore);
 			Play.Do(s, "wait 0.1");
 		}
+		// the leaderboard asked for while a post is under way comes once it is done
+		GameController.OnNewHighscore(400);
 		Play.Do(s, "send FBLeaderboard getScores", "wait 0.1");
-		Assert.Contains("Test Player 300", scores);
+		Assert.Contains("Test Player 400", scores);
 	}
 
 	[Fact]

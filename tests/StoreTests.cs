@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -102,6 +103,17 @@ public class StoreTests
 		Assert.False(shop.root_UI.activeSelf);
 		Play.Do(s, "click CharStoreBtn", "wait 0.1");
 		Assert.False(shop.tutor_UI.activeSelf);
+	}
+
+	[Fact]
+	public void RandomIdlesDrawTheDefaultIdleToo()
+	{
+		Scene s = Play.Start();
+		List<string> played = new List<string>();
+		PlayerController.OnStartAnimation += played.Add;
+		for (int i = 0; i < 8; i++) s.player.playRandomIdleAnimation();
+		PlayerController.OnStartAnimation -= played.Add;
+		Assert.Contains("idle", played);
 	}
 
 	[Fact]
