@@ -531,21 +531,25 @@ public class Scene
 	public static void Reset()
 	{
 		FrameLoop.Reset();
-		foreach (Type t in typeof(GameController).Assembly.GetTypes())
+		foreach (FieldInfo f in StaticDelegates())
 		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			Delegate d = (Delegate)f.GetValue(null);
+			if (d == null) continue;
+			foreach (Delegate part in d.GetInvocationList())
 			{
-				if (!typeof(Delegate).IsAssignableFrom(f.FieldType) || t.IsGenericTypeDefinition) continue;
-				Delegate d = (Delegate)f.GetValue(null);
-				if (d == null) continue;
-				foreach (Delegate part in d.GetInvocationList())
-				{
-					if (part.Target is UnityEngine.Object) d = Delegate.Remove(d, part);
-				}
-				f.SetValue(null, d);
+				if (part.Target is UnityEngine.Object) d = Delegate.Remove(d, part);
 			}
+			f.SetValue(null, d);
 		}
 		// read once per process from the save: read it again from this scene's save folder
 		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
+	}
+
+	// the static delegate fields (events and callbacks) of the game's classes
+	public static IEnumerable<FieldInfo> StaticDelegates()
+	{
+		foreach (Type t in typeof(GameController).Assembly.GetTypes())
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.IsGenericTypeDefinition) yield return f;
 	}
 }

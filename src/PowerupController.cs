@@ -13,7 +13,6 @@ public class PowerupController : MonoBehaviour {
 	/*** PRIVATE VARS ***/
 	private PowerupsController _powerupsController;
 	private Vector3 _originalPos;
-	private bool inited = false;
 	public float value;
 
 	/*** INIT ***/
@@ -109,7 +108,6 @@ public class PowerupController : MonoBehaviour {
 		renderer.enabled = true;
 		// The resting position is captured at each placement, which may be at another height.
 		_originalPos = transform.localPosition;
-		inited = true;
 
 		if (GlobalSettings.GetInstance().flightMode && GameController.GetInstance().playerController.isBoosting)
 		{

@@ -127,11 +127,10 @@ public class MenuTests
 		FrameLoop.LoadScene();
 		FrameLoop.Step(Program.FrameTime);
 		List<string> left = new List<string>();
-		foreach (System.Type t in typeof(GameController).Assembly.GetTypes())
-			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-				if (f.GetValue(null) is System.Delegate d)
-					foreach (System.Delegate part in d.GetInvocationList())
-						if (part.Target is Object o && !o) left.Add(t.Name + "." + f.Name + " -> " + o.GetType().Name);
+		foreach (System.Reflection.FieldInfo f in Scene.StaticDelegates())
+			if (f.GetValue(null) is System.Delegate d)
+				foreach (System.Delegate part in d.GetInvocationList())
+					if (part.Target is Object o && !o) left.Add(f.DeclaringType.Name + "." + f.Name + " -> " + o.GetType().Name);
 		Assert.Empty(left);
 	}
 
