@@ -36,8 +36,8 @@ public class ChangeUIAtlas : MonoBehaviour
 	private void changeAtlas()
 	{
 		UISprite[] allSprites = (UISprite[])GameObject.FindObjectsOfType(typeof(UISprite));
-		int i = 0;
-		int j = 0;
+		int otherCount = 0;
+		int matchCount = 0;
 
         Debug.Log("Total Sprite:" + allSprites.Length);
 		
@@ -46,13 +46,13 @@ public class ChangeUIAtlas : MonoBehaviour
 			if(allSprites[s].atlas == atlasClass.from)
 			{
 				allSprites[s].atlas = atlasClass.to;
-				j++;
+				matchCount++;
 			}else{
-				i++;
+				otherCount++;
 			}
 		}
-		Debug.Log("Using Target Atlas:" + j);
-		Debug.Log("Not using Target Atlas:" + i);
+		Debug.Log("Using Target Atlas:" + matchCount);
+		Debug.Log("Not using Target Atlas:" + otherCount);
 	}
 	
 		
@@ -63,8 +63,8 @@ public class ChangeUIAtlas : MonoBehaviour
 	private void changeFonts()
 	{
 		UILabel[] allLabels = (UILabel[])GameObject.FindObjectsOfType(typeof(UILabel));
-		int i = 0;
-		int j = 0;
+		int otherCount = 0;
+		int matchCount = 0;
 		
         Debug.Log("Total Font:" + allLabels.Length);
 		
@@ -73,13 +73,13 @@ public class ChangeUIAtlas : MonoBehaviour
 			if(allLabels[s].font == fontClass.from)
 			{
 				allLabels[s].font = fontClass.to;
-				j++;
+				matchCount++;
 			}else{
-				i++;
+				otherCount++;
 			}
 		}
-		Debug.Log("Using Target Font:" + j);
-		Debug.Log("Not using Target Font:" + i);
+		Debug.Log("Using Target Font:" + matchCount);
+		Debug.Log("Not using Target Font:" + otherCount);
 	}
 	
 	[ContextMenu("Checking using Atlas in Scene")]

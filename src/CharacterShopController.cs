@@ -655,7 +655,7 @@ public class CharacterShopController : MonoBehaviour {
 	
 	void disableTutor() {
 		for (int i = 0; i < characterStoreTutorData.Length; ++i) {
-			CharacterShopController.CharacterStoreTutorData charTutor = characterStoreTutorData[i];
+			CharacterStoreTutorData charTutor = characterStoreTutorData[i];
 			charTutor.characterTutorPage.SetActive(false);
 			
 			if (tt_shadowPage.gameObject.active) {
@@ -679,7 +679,7 @@ public class CharacterShopController : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < characterStoreTutorData.Length; ++i) {
-			CharacterShopController.CharacterStoreTutorData charTutor = characterStoreTutorData[i];
+			CharacterStoreTutorData charTutor = characterStoreTutorData[i];
 			// Only the requested page stays active; its tween restarts from the beginning.
 			charTutor.characterTutorPage.SetActive(i == page);
 			
@@ -689,17 +689,17 @@ public class CharacterShopController : MonoBehaviour {
 			}
 		}
 		
-		CharacterShopController.CharacterStoreTutorData charTutor2 = characterStoreTutorData[page];
+		CharacterStoreTutorData pageTutor = characterStoreTutorData[page];
 		
 		// The shadow tween runs only for pages with a start point, and stays in place for pages
 		// without.
-		if (charTutor2.characterShadowStart != null) {
+		if (pageTutor.characterShadowStart != null) {
 			if (!tt_shadowPage.gameObject.active) {
 				tt_shadowPage.gameObject.SetActive(true);
 			}
 
-			tt_shadowPage.from = charTutor2.characterShadowStart;
-			tt_shadowPage.to = charTutor2.characterShadowEnd;
+			tt_shadowPage.from = pageTutor.characterShadowStart;
+			tt_shadowPage.to = pageTutor.characterShadowEnd;
 			tt_shadowPage.Reset();
 			tt_shadowPage.Play(true);
 		}

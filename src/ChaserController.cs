@@ -94,17 +94,17 @@ public class ChaserController : MonoBehaviour
         pendingDirection = RoadCell.cellDirection.north;
         transform.rotation = Quaternion.identity;
         currentAction = chaserAction.running;
-        float _timeout = 0f;
+        float runDelay = 0f;
         // Delay before the run animation depends on the game series; any other series starts with
         // no delay.
         if (GameCharSceneSetting.GetGameCharSceneSetting().getGameSeriesType() == GameSeries.PRINCESS) {
-            _timeout = 0.5f;
+            runDelay = 0.5f;
         }
         else if(GameCharSceneSetting.GetGameCharSceneSetting().getGameSeriesType() == GameSeries.GalroNia_Run)
         {
-            _timeout = 0.1f;
+            runDelay = 0.1f;
         }
-        yield return new WaitForSeconds(_timeout);
+        yield return new WaitForSeconds(runDelay);
         // The run animation starts only if the game is still playing after the wait.
         if (gameController.currentGameState == GameController.gameState.playing) {
             animation.CrossFade(getRandomAnimation(clipsRun));

@@ -152,7 +152,7 @@ public class CoinController : MonoBehaviour
                         attracted = true;
                         currentVelocity = 0;
                     }
-                    bool move = false;
+                    bool reachedRunner = false;
                     if (attracted)
                     {
                         // While attracted, speed grows by 0.01 per check and the coin steps toward
@@ -163,11 +163,11 @@ public class CoinController : MonoBehaviour
                         transform.position = transform.position + Vector3.Normalize(GameController.GetInstance().playerController.rootTransform.position - transform.position) * currentVelocity;
                         if (currentVelocity * currentVelocity >= Vector3.SqrMagnitude(pos - GameController.GetInstance().playerController.transform.position))
                         {
-                            move = true;
+                            reachedRunner = true;
                         }
 
                     }
-                    if (sqrMagnitude < collectDistance || move)
+                    if (sqrMagnitude < collectDistance || reachedRunner)
                     {
                         renderer.enabled = false;
                         if (shadow && shadow.active)

@@ -16,9 +16,9 @@ public class DevicesLanguageChecking : MonoBehaviour
     /// </summary>
     public static string _Native_getDeviceLanguage()
     {
-		using(AndroidJavaClass jj = new AndroidJavaClass("com.test.test.DeviceLanguage"))
+		using(AndroidJavaClass javaClass = new AndroidJavaClass("com.test.test.DeviceLanguage"))
 		{
-			return jj.CallStatic<string>("getDefaultLanguage");
+			return javaClass.CallStatic<string>("getDefaultLanguage");
 		}
     }
 

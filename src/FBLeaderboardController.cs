@@ -264,33 +264,33 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
             bool accept = true;
             if (listValue is Hashtable)
             {
-                foreach (DictionaryEntry values2 in listValue as Hashtable)
+                foreach (DictionaryEntry entry in listValue as Hashtable)
                 {
-                    if (values2.Key.ToString() == "score")
+                    if (entry.Key.ToString() == "score")
                     {
-                        scoreInfo.score = values2.Value.ToString();
+                        scoreInfo.score = entry.Value.ToString();
                         isValid = true;
                     }
-                    if (values2.Value is Hashtable)
+                    if (entry.Value is Hashtable)
                     {
-                        foreach (DictionaryEntry values3 in values2.Value as Hashtable)
+                        foreach (DictionaryEntry userEntry in entry.Value as Hashtable)
                         {
-                            if (values3.Key.ToString() == "namespace")
+                            if (userEntry.Key.ToString() == "namespace")
                             {
-                                if (values3.Value.ToString() != AppConfigController.GetCurrentAppConfig().facebookNamespace)
+                                if (userEntry.Value.ToString() != AppConfigController.GetCurrentAppConfig().facebookNamespace)
                                 {
                                     accept = false;
 
                                     break;
                                 }
                             }
-                            else if (values3.Key.ToString() == "id")
+                            else if (userEntry.Key.ToString() == "id")
                             {
-                                scoreInfo.fbID = values3.Value.ToString();
+                                scoreInfo.fbID = userEntry.Value.ToString();
                             }
-                            else if (values3.Key.ToString() == "name")
+                            else if (userEntry.Key.ToString() == "name")
                             {
-                                scoreInfo.name = values3.Value.ToString();
+                                scoreInfo.name = userEntry.Value.ToString();
                             }
                         }
                     }

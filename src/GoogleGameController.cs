@@ -152,7 +152,7 @@ public class GoogleGameController : MonoBehaviour {
 			
 		case GoogleGameBtnType.Achievement:
 			
-			clickAchiecement();
+			clickAchievement();
 			break;
 		}
 	}
@@ -174,7 +174,7 @@ public class GoogleGameController : MonoBehaviour {
 		}
 	}
 	
-	private void clickAchiecement() {
+	private void clickAchievement() {
 		
 		if(PlayGameServices.isSignedIn()) {
 			FlurryController.LogEvent("@clicked Show Google Achievement");

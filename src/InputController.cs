@@ -64,9 +64,9 @@ public class InputController : MonoBehaviour {
 		// Touches that begin inside this screen rectangle are never tracked as swipes.
 		if(checkInvalidBounds) {
 			Vector3 refPoint = Camera.main.WorldToScreenPoint(TLInvalid.position);
-			Vector3 size = Camera.main.WorldToScreenPoint(BRInvalid.position);
+			Vector3 bottomRight = Camera.main.WorldToScreenPoint(BRInvalid.position);
 
-			_invalidRect = new Rect(refPoint.x, size.y, Mathf.Abs(refPoint.x - size.x), Mathf.Abs(refPoint.y - size.y));
+			_invalidRect = new Rect(refPoint.x, bottomRight.y, Mathf.Abs(refPoint.x - bottomRight.x), Mathf.Abs(refPoint.y - bottomRight.y));
 
 			Debug.Log ("invlaid rect: " + _invalidRect);
 		}

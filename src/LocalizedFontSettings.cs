@@ -17,7 +17,7 @@ public class LocalizedFontSettings : MonoBehaviour {
     public static Dictionary<string, UIFont> Fonts = new Dictionary<string, UIFont>();
 
     void Awake() {
-        foreach(var uiFont in fonts)
-            Fonts[uiFont.language] = uiFont.font;
+        foreach(var entry in fonts)
+            Fonts[entry.language] = entry.font;
     }
 }

@@ -532,13 +532,13 @@ public class MenuController : MonoBehaviour {
 	public void updateContinueInfo(){
 		changeProperty(UIPropertyType.string_ContinuePrice, GameController.GetInstance().getContinuePrice().ToString());
 		changeProperty(UIPropertyType.int_ContinuePrice, GameController.GetInstance().getContinuePrice());
-		bool b = GameController.GetInstance().canContinue();
-		changeProperty(UIPropertyType.bool_HasContinues, b);
+		bool hasContinues = GameController.GetInstance().canContinue();
+		changeProperty(UIPropertyType.bool_HasContinues, hasContinues);
 		
-		if (!b && iapBtn != null){
+		if (!hasContinues && iapBtn != null){
 			GameController.GetInstance().setContinueIAPBtn(iapBtn);
 		}
-		if (uiss_continueBtn) uiss_continueBtn.color = b? color_avaliable:color_unavaliable;
+		if (uiss_continueBtn) uiss_continueBtn.color = hasContinues? color_avaliable:color_unavaliable;
 	}
 
 	/// <summary>

@@ -433,7 +433,7 @@ public class MunerisController : MonoBehaviour
         }
     }
 
-    void OnViewRemoveed(UIViewType viewType)
+    void OnViewRemoved(UIViewType viewType)
     {
         if (viewType == UIViewType.NotEnoughCoins)
         {
@@ -448,7 +448,7 @@ public class MunerisController : MonoBehaviour
         GameController.OnGameInit += onGameInit;
         UIViewComponent.OnTransitionFinished_on += onUITransFinished;
         MenuController.OnViewAdded += OnViewAdded;
-        MenuController.OnViewRemoved += OnViewRemoveed;
+        MenuController.OnViewRemoved += OnViewRemoved;
     }
 
     void removeListeners()
@@ -458,7 +458,7 @@ public class MunerisController : MonoBehaviour
         GameController.OnGameInit -= onGameInit;
         UIViewComponent.OnTransitionFinished_on -= onUITransFinished;
         MenuController.OnViewAdded -= OnViewAdded;
-        MenuController.OnViewRemoved -= OnViewRemoveed;
+        MenuController.OnViewRemoved -= OnViewRemoved;
     }
 
     void onGameInit()

@@ -555,12 +555,12 @@ public class PlayerController : MonoBehaviour {
 				}
 
 				// check if player turned in valid direction
-				RoadCell currentRoadCellWhenPressedInput = _currentCell.getNext(
+				RoadCell nextCell = _currentCell.getNext(
 					_currentCell.getCellProgressDirection(0.75f, _currentCell.direction, _currentCell.direction));
 				if (!_currentCell.isValidTurnDirection(pendingDirection)) {
 					
-					if (currentRoadCellWhenPressedInput != null
-						&& currentRoadCellWhenPressedInput.isValidTurnDirection(pendingDirection)) {
+					if (nextCell != null
+						&& nextCell.isValidTurnDirection(pendingDirection)) {
 						_isPendingNextDirection = true;
 						_nextPendingDirection = pendingDirection;
 					} else {
@@ -592,12 +592,12 @@ public class PlayerController : MonoBehaviour {
 				}
 
 				// check if player turned in valid direction
-				RoadCell currentRoadCell = _currentCell.getNext(
+				RoadCell nextCell = _currentCell.getNext(
 					_currentCell.getCellProgressDirection(0.75f, _currentCell.direction, _currentCell.direction));
 				if (!_currentCell.isValidTurnDirection(pendingDirection)) {
 					
-					if (currentRoadCell != null
-						&& currentRoadCell.isValidTurnDirection(pendingDirection)) {
+					if (nextCell != null
+						&& nextCell.isValidTurnDirection(pendingDirection)) {
 						_isPendingNextDirection = true;
 						_nextPendingDirection = pendingDirection;
 					} else {

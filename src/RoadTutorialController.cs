@@ -54,7 +54,7 @@ public class RoadTutorialController {
 	/// Same check as TriggerTutorialIfNotShownYet, but done after the delay, so a trigger fired
 	/// meanwhile suppresses this one.
 	/// </summary>
-	public static IEnumerator TriggerTutorialIfNotShowYetDelayed(int tutorialIndex, RoadCell.cellDirection direction, float delay) {
+	public static IEnumerator TriggerTutorialIfNotShownYetDelayed(int tutorialIndex, RoadCell.cellDirection direction, float delay) {
 		yield return new WaitForSeconds(delay);
 		if (tutorialIndex > LatestTutorialTriggered) {
 			FlurryController.LogEvent("Road Tutorial Segment Reached", "segment", tutorialIndex.ToString());

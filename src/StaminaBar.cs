@@ -118,10 +118,10 @@ public class StaminaBar : MonoBehaviour
         
         // Pickup world position goes to screen space with the main camera, then back into the UI
         // camera's world so the icon starts over the pickup.
-        Vector3 tempVector3 = Camera.main.WorldToScreenPoint(worldPos);
-        tempVector3.z = 0;
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(worldPos);
+        screenPos.z = 0;
 
-        Vector3 screenPos = ui_GAME_Camera.ScreenToWorldPoint(tempVector3);
+        Vector3 iconPos = ui_GAME_Camera.ScreenToWorldPoint(screenPos);
         // Wraps to 0 after the last pool entry; the first pickup uses index 1.
         _flyOffIndex++;
         if (_flyOffIndex == flyOff.Count)
@@ -130,9 +130,9 @@ public class StaminaBar : MonoBehaviour
         }
             
         // flyOffStart is moved too, as it is the tween's start point.
-        flyOff[_flyOffIndex].transform.position = screenPos;
+        flyOff[_flyOffIndex].transform.position = iconPos;
         flyOff[_flyOffIndex].transform.localScale = flyOffStart[_flyOffIndex].transform.localScale;
-        flyOffStart[_flyOffIndex].position = screenPos;
+        flyOffStart[_flyOffIndex].position = iconPos;
 
  
         flyOff[_flyOffIndex].Reset();

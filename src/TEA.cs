@@ -69,18 +69,18 @@ public sealed class TEA : iTEA
 				decData = (byte[])ArrayHelper.ReDimPreserve(decData, newSize);
 			}
 
-			string cipherText = string.Empty;
+			string plainText = string.Empty;
 			uint[] v = new uint[2];
 			for(int cnt = 0;cnt < decData.Length;cnt += 8) //8BYTE
 			{
 				v[0] = ConvertBytesToUInt(decData[cnt], decData[cnt+1], decData[cnt+2], decData[cnt+3]); //8BYTE
 				v[1] = ConvertBytesToUInt(decData[cnt+4], decData[cnt+5], decData[cnt+6], decData[cnt+7]);
 				decode(v, decK);
-				cipherText += ConvertUIntToString(v[0]) + ConvertUIntToString(v[1]);
+				plainText += ConvertUIntToString(v[0]) + ConvertUIntToString(v[1]);
 			}
 				
 			// Strips the zero padding, and with it any NUL characters in the plaintext.
-			return cipherText.Replace("\0",string.Empty);
+			return plainText.Replace("\0",string.Empty);
 		}
 		catch(Exception e)
 		{

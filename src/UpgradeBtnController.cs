@@ -191,7 +191,7 @@ public class UpgradeBtnController : MonoBehaviour
 		{
             uiLabel_ItemName.enabled = false;
 			uis_itemIcon.enabled = true;
-            uis_itemIcon.spriteName = (itemIconNameNoPrefix ? string.Empty : getItemIconName()) + itemIconName[getCurrentItemLv()];
+            uis_itemIcon.spriteName = (itemIconNameNoPrefix ? string.Empty : getItemIconPrefix()) + itemIconName[getCurrentItemLv()];
 
 		}
 		
@@ -217,9 +217,9 @@ public class UpgradeBtnController : MonoBehaviour
 		}
 	}
 
-	string getItemIconName()
+	string getItemIconPrefix()
 	{
-		string iconName = string.Empty;
+		string prefix = string.Empty;
 
 		string charName = CharacterShopController.GetInstance().getCurrentPlayerCharacters();
 
@@ -227,40 +227,40 @@ public class UpgradeBtnController : MonoBehaviour
 		switch(charName)
 		{
 		    case "panda":
-                iconName = "Panda_";
+                prefix = "Panda_";
                 break;
                 
             case "penguin":
-                iconName = "Penguin_";
+                prefix = "Penguin_";
                 break;
                 
             case "lizard":
-                iconName = "Lizard_";
+                prefix = "Lizard_";
                 break;
                 
             case "hamster":
-                iconName = "Hamster_";
+                prefix = "Hamster_";
                 break;
                 
             case "rabbit":
-                iconName = "Rabbit_";
+                prefix = "Rabbit_";
                 break;
                 
             case "penguin_xmas":
-                iconName = "Penguin_Xmas_";
+                prefix = "Penguin_Xmas_";
                 break;
 
 			case "AstroBoy":
 			case "Atom2":
 			case "Atom3":
-				iconName = "atom_";
+				prefix = "atom_";
 				break;
 			case "Uran":
-				iconName = "uran_";
+				prefix = "uran_";
 				break;
 		}
 		
-		return iconName;
+		return prefix;
 	}
 	
 	/// <summary>
