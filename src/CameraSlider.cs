@@ -4,7 +4,7 @@ using UnityEngine;
 /// Attach this to the slider in order to and make it move the draggable camera.
 /// </summary>
 
-public class CameraSlider : UnityEngine.MonoBehaviour
+public class CameraSlider : MonoBehaviour
 {
 	public UIDraggableCamera draggableCamera;
 	public UIScrollBar scrollBar;

@@ -255,8 +255,7 @@ public class ChangeThemeViewController : MonoBehaviour {
     {
         updateMap(rt.themeIndex);
         MenuController.GetInstance().AddView(UIViewType.ChangeTheme);
-        Localization localization = Localization.instance;
-        uiLabel_ThemeName.text = localization.Get(rt.themeName);
+        uiLabel_ThemeName.text = Localization.instance.Get(rt.themeName);
         uiLabel_DistanceToNext.enabled = false;
         uiLabel_StageGetCoins.enabled = false;
     }

@@ -140,7 +140,7 @@ public class ChaserController : MonoBehaviour
         }
 
         if (_currentCell.cellCollider != null) {
-            PlayerController.playerCollisionResult collisionResult = _currentCell.cellCollider.getCollisionResult(this);
+            _currentCell.cellCollider.getCollisionResult(this);
         }
 
         if (gameController.playerController != null) {

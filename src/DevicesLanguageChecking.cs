@@ -38,9 +38,7 @@ public class DevicesLanguageChecking : MonoBehaviour
 
     string getDeviceLanguage()
     {
-        string l = string.Empty;
-        l = "English";
-        return l;
+        return "English";
     }
 
     public bool canLocalization(string language)

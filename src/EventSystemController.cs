@@ -112,7 +112,7 @@ public class EventSystemController : MonoBehaviour
                 object jsonObject = MiniJSON.jsonDecode(response.Text);
                 if(jsonObject != null)
                 {
-                    if(jsonObject is System.Collections.IDictionary)
+                    if(jsonObject is IDictionary)
                     {
                         IDictionary jsonO = (IDictionary)jsonObject;
 
@@ -172,7 +172,7 @@ public class EventSystemController : MonoBehaviour
                 object jsonObject = MiniJSON.jsonDecode(response.Text);
                 if(jsonObject != null)
                 {
-                    if(jsonObject is System.Collections.IDictionary)
+                    if(jsonObject is IDictionary)
                     {
                         IDictionary jsonO = (IDictionary)jsonObject;
 

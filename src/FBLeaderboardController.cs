@@ -351,7 +351,7 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
                 {
                     bool isSil = (bool)data["is_silhouette"];
 
-                    if (isSil == false)
+                    if (!isSil)
                     {
                         if (data.Contains("url"))
                         {

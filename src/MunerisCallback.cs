@@ -6,10 +6,10 @@ using Muneris;
 using Muneris.BannerAd;
 using System;
 
-public class MunerisCallback : IMunerisCallback, Muneris.AppEvent.IAppEventCallback, Muneris.BannerAd.IBannerAdCallback, ITextMessageCallback, Muneris.Takeover.ITakeoverCallback, Muneris.VirtualStore.IVirtualStoreCallback {
+public class MunerisCallback : IMunerisCallback, Muneris.AppEvent.IAppEventCallback, IBannerAdCallback, ITextMessageCallback, Muneris.Takeover.ITakeoverCallback, IVirtualStoreCallback {
 
 	public static Action onPriceUpdated;
-	public static Muneris.BannerAd.BannerAdView bannerAdView;
+	public static BannerAdView bannerAdView;
 
 	#region Takeover
 	public void OnTakeoverRequestStart(Muneris.Takeover.TakeoverEvent takeoverEvent)

@@ -152,16 +152,12 @@ public class MunerisController : MonoBehaviour
 
         if (cargo["has_feature"] != null)
         {
-            int old = System.Convert.ToInt32(cargo["has_feature"]);
-
-            return old == 1;
+            return System.Convert.ToInt32(cargo["has_feature"]) == 1;
 
         }
         else if (cargo["has_featured"]!=null)
         {
-            int current = System.Convert.ToInt32(cargo["has_featured"]);
-
-            return current == 1;
+            return System.Convert.ToInt32(cargo["has_featured"]) == 1;
         }
 
         return false;

@@ -490,9 +490,7 @@ public class PowerupsController : MonoBehaviour {
 			Debug.LogWarning( "CANNOT FETCH POOL: " + cellType );
 			return null;
 		}
-		StaticModel_PoolItem poolItem = (StaticModel_PoolItem)pool.fetch();
-
-		return poolItem;
+		return (StaticModel_PoolItem)pool.fetch();
 	}
 
 	/**

@@ -48,7 +48,7 @@ public class ResumeCountdownController : MonoBehaviour {
 			// With startSeconds 3, the label shows 3 at once. It changes to 2 once the remaining
 			// time drops below 2.0 and to 1 below 1.0. The game resumes when the time passes below
 			// 0.
-			currentDelta = (float)(startSeconds - 0.001f);
+			currentDelta = startSeconds - 0.001f;
 			currentSeconds = startSeconds;
 			countDownActive = true;
 			countDownLabel.text = currentSeconds.ToString();

@@ -283,9 +283,7 @@ public class UpgradeBtnController : MonoBehaviour
         uis_ItemOnOff.spriteName = b ? itemOnBtnName : itemOffBtnName;
 
         initLocalize();
-        Localization instance = Localization.instance;
-
-        uiLabel_ItemOnOff.text = instance.Get(b ? "On" : "Off");
+        uiLabel_ItemOnOff.text = Localization.instance.Get(b ? "On" : "Off");
 	}
 	
 	public void equipItem ()
@@ -312,8 +310,7 @@ public class UpgradeBtnController : MonoBehaviour
         uis_ItemOnOff.spriteName = b ? itemOnBtnName : itemOffBtnName;
 
         initLocalize();
-        Localization instance = Localization.instance;
-        uiLabel_ItemOnOff.text = instance.Get(b ? "On" : "Off");
+        uiLabel_ItemOnOff.text = Localization.instance.Get(b ? "On" : "Off");
 
         if (OnUtilEquiped != null)
             OnUtilEquiped(utilityType, b);

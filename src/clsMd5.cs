@@ -14,10 +14,10 @@ public sealed class clsMd5
         byte[] byteHash;
         System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
         //get byte array from original string
-        byteSourceText = System.Text.Encoding.Default.GetBytes((string)originalData);
+        byteSourceText = Encoding.Default.GetBytes(originalData);
         byteHash = md5.ComputeHash(byteSourceText);
 
        // Upper-case hex pairs joined by dashes: 16 bytes give 47 characters.
-       return System.BitConverter.ToString(byteHash);
+       return BitConverter.ToString(byteHash);
     }
 }
