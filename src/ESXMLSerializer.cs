@@ -73,7 +73,7 @@ public class ESXMLSerializer {
     /// <summary>
     /// Same as Deserialize but parses an XML string given directly instead of a saved file.
     /// </summary>
-    public static T Deserialize2<T>(string data)
+    public static T DeserializeString<T>(string data)
     {
         try
         {

@@ -16,7 +16,7 @@ public class GameCharSceneSetting {
 	}
 
 	GameCharSceneSetting(){
-		_info = ESXMLSerializer.Deserialize2<GameCharSceneInfo>(Resources.Load<TextAsset>("GameCharSceneInfo").text);
+		_info = ESXMLSerializer.DeserializeString<GameCharSceneInfo>(Resources.Load<TextAsset>("GameCharSceneInfo").text);
 		foreach (CharPricingInfo p in _info.charPricing){
 			_pricingMaps[p.charType] = p;
 		}

@@ -46,10 +46,10 @@ public class SaveTests
 		Assert.Equal(new[] { 7, 9 }, back.ConvertAll(e => e.event_id));
 		Assert.Equal(new[] { 2, 0 }, back.ConvertAll(e => e.shownCount));
 
-		EventUserData user = ESXMLSerializer.Deserialize2<EventUserData>("<EventUserData><user_name>ann</user_name><user_passwd>pw</user_passwd></EventUserData>");
+		EventUserData user = ESXMLSerializer.DeserializeString<EventUserData>("<EventUserData><user_name>ann</user_name><user_passwd>pw</user_passwd></EventUserData>");
 		Assert.Equal("ann", user.user_name);
 		Assert.Equal("pw", user.user_passwd);
-		Assert.Null(ESXMLSerializer.Deserialize2<EventUserData>("<EventUserData><user_name>"));
+		Assert.Null(ESXMLSerializer.DeserializeString<EventUserData>("<EventUserData><user_name>"));
 		ES2.Save("not xml", LocalSaveConfig.GetSavePath("EventUserData"));
 		Assert.Null(ESXMLSerializer.Deserialize<EventUserData>("EventUserData"));
 	}
