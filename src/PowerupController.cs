@@ -13,6 +13,7 @@ public class PowerupController : MonoBehaviour {
 	/*** PRIVATE VARS ***/
 	private PowerupsController _powerupsController;
 	private Vector3 _originalPos;
+	private bool inited = false;
 	public float value;
 
 	/*** INIT ***/
@@ -106,8 +107,13 @@ public class PowerupController : MonoBehaviour {
 	/*** INIT ***/
 	public void init(){
 		renderer.enabled = true;
-		// The resting position is captured at each placement, which may be at another height.
-		_originalPos = transform.localPosition;
+		// The resting position is captured only on the first init, so later placements reuse that
+		// first local position.
+		if(!inited)
+		{
+			_originalPos = transform.localPosition;
+			inited = true;
+		}
 
 		if (GlobalSettings.GetInstance().flightMode && GameController.GetInstance().playerController.isBoosting)
 		{

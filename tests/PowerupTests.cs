@@ -33,6 +33,38 @@ public class PowerupTests
 	}
 
 	[Fact]
+	public void AStaminaTilePlacedAgainDuringAFlightComesBackDownAndIsTakenAfterTheLanding()
+	{
+		Scene s = Play.Start();
+		PlayerData.powerupBoost = 2;
+		Play.Do(s, "click PlayBtn");
+		Play.AutoRun(s, 14);
+		int start = s.player.distanceTravelled;
+		PowerupsController powerups = PowerupsController.GetInstance();
+		powerups.powerupCollected(PowerupsController.PowerupType.Boost, s.player.transform.position, 0);
+		Play.Until(() => s.player.distanceTravelled - start >= 200);
+		RoadCell cell = s.player.currentCell;
+		for (int i = 0; i < 8 || cell.type != RoadCell.cellType.I_Tile || cell.staminaObject != null || cell.powerupType != PowerupsController.PowerupType.NONE; i++)
+			cell = cell.getNext(cell.exitDirection);
+		// placed while flying, lifted at once, taken back and placed again
+		powerups.attachStaminaToCell(cell, 10);
+		GameObject tile = cell.staminaObject;
+		powerups.releaseStamina(cell);
+		powerups.attachStaminaToCell(cell, 10);
+		Assert.Same(tile, cell.staminaObject);
+		PowerupController pickup = tile.GetComponentInChildren<PowerupController>();
+		float last = 0;
+		for (float t = 0; t < 20 && pickup.renderer.enabled; t += Program.FrameTime)
+		{
+			last = s.game._CurrentStamina;
+			Play.AutoRun(s, Program.FrameTime);
+		}
+		Assert.False(s.player.isBoosting);
+		Assert.False(pickup.renderer.enabled);
+		Assert.Equal(10, s.game._CurrentStamina - last, 0);
+	}
+
+	[Fact]
 	public void PowerupsLastTheDistanceOfTheRunsLevel()
 	{
 		GameController.PowerupBoost = GameController.PowerupInvisibility = GameController.PowerupMagnet = 3;
