@@ -4,16 +4,23 @@ using R = PlayerController.playerCollisionResult;
 
 public class PowerupTests
 {
-	[Fact]
-	public void ABoostPickupFliesTheRunnerOverTheRoadForItsLevelsDistanceThenLandsItInvisible()
+	// A run at boost level 2 that takes a boost pickup; gives the distance where the flight began.
+	static int Fly(Scene s)
 	{
-		Scene s = Play.Start();
 		PlayerData.powerupBoost = 2;
 		Play.Do(s, "click PlayBtn");
 		// past the road tutorial and the first cells with coins, gone by when the boost comes
 		Play.AutoRun(s, 14);
 		int start = s.player.distanceTravelled;
 		PowerupsController.GetInstance().powerupCollected(PowerupsController.PowerupType.Boost, s.player.transform.position, 0);
+		return start;
+	}
+
+	[Fact]
+	public void ABoostPickupFliesTheRunnerOverTheRoadForItsLevelsDistanceThenLandsItInvisible()
+	{
+		Scene s = Play.Start();
+		int start = Fly(s);
 		Assert.True(s.game.puBoost.activeSelf);
 		float top = 0;
 		bool turned = false;
@@ -36,12 +43,8 @@ public class PowerupTests
 	public void AStaminaTilePlacedAgainDuringAFlightComesBackDownAndIsTakenAfterTheLanding()
 	{
 		Scene s = Play.Start();
-		PlayerData.powerupBoost = 2;
-		Play.Do(s, "click PlayBtn");
-		Play.AutoRun(s, 14);
-		int start = s.player.distanceTravelled;
+		int start = Fly(s);
 		PowerupsController powerups = PowerupsController.GetInstance();
-		powerups.powerupCollected(PowerupsController.PowerupType.Boost, s.player.transform.position, 0);
 		Play.Until(() => s.player.distanceTravelled - start >= 200);
 		RoadCell cell = s.player.currentCell;
 		for (int i = 0; i < 8 || cell.type != RoadCell.cellType.I_Tile || cell.staminaObject != null || cell.powerupType != PowerupsController.PowerupType.NONE; i++)
